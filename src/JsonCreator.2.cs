@@ -14,7 +14,7 @@ using System.Windows.Controls;
 
 namespace epSettingApp
 {
-    class JsonCreator
+    partial class JsonCreator
     {
         public JsonSerializerOptions options = new JsonSerializerOptions
         {
@@ -22,17 +22,6 @@ namespace epSettingApp
             WriteIndented = true
         };
 
-        /// <summary>
-        /// Passing true for wr appends jsonText to an existing file and false overwrites it.
-        /// Encoding.UTF8 adds a byte order mark only when writing starts at the beginning of the
-        /// file, so appending to a non-empty file adds none.
-        /// </summary>
-        public void Output(string jsonText, string targetfile,Boolean wr) {
-            using (StreamWriter sw = new StreamWriter(targetfile,wr, Encoding.UTF8))
-            {
-                sw.Write(jsonText);
-            }
-        }
         public string Create(EP_Settings ep_set)
         {
             string jsonText = JsonSerializer.Serialize(ep_set, options);

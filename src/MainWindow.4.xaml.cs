@@ -21,7 +21,6 @@ using MahApps.Metro.Controls;
 using Ionic.Zip;
 using Ionic.Zlib;
 
-using Microsoft.WindowsAPICodePack.Dialogs;
 using Microsoft.WindowsAPICodePack.Shell;
 
 namespace epSettingApp

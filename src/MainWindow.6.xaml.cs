@@ -1,4 +1,3 @@
-using MahApps.Metro.Controls.Dialogs;
 using System;
 using System.Net;
 using Microsoft.Win32;
@@ -17,8 +16,6 @@ using System.Reflection;
 using Ionic.Zlib;
 using System.Windows.Forms;
 using System.Windows.Media.Imaging;
-using PortableDeviceApiLib;
-using PortableDeviceTypesLib;
 using System.Security.Cryptography.X509Certificates;
 using System.Net.NetworkInformation;
 using System.Diagnostics.Eventing.Reader;

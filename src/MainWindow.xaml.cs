@@ -1,7 +1,5 @@
 using Ionic.Zip;
 using MahApps.Metro.Controls;
-using Microsoft.WindowsAPICodePack.Dialogs;
-using Microsoft.WindowsAPICodePack.Dialogs.Controls;
 using System;
 using System.IO;
 using System.Linq;
