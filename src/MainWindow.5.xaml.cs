@@ -47,12 +47,29 @@ namespace epSettingApp
 
         string Operation_folderid = "";
         string SettingsInfo_fileid = "";
+        PortableDevice device_upload;
         string EPsetting_path = "";
         string ESsetting_path = "";
 
         DispatcherTimer timer = new DispatcherTimer();
         DispatcherTimer timer2 = new DispatcherTimer();
         DispatcherTimer timer3 = new DispatcherTimer();
+        int timercount = 0;
+
+        // Tree groups expanded or not, and the admin password state
+        bool treeItem2_status = false;
+        bool treeItem8_status = false;
+        bool treeItemApp_status = false;
+        bool treeItemCustom_status = false;
+        bool admin_status = false;
+
+        // selected_device of DeviceSelect, DeviceSelect2 and DeviceSelect3
+        public enum device_type
+        {
+            USB,
+            epDevice,
+            folder
+        }
 
         // -----------------------------------------------------------
         // Initialaize

@@ -34,6 +34,15 @@ namespace epSettingApp
     public partial class MainWindow : MetroWindow
     {
         public static string EP_SSsetting_filepath = "";
+        PdfDocument pdfDocument;
+
+        // PdfManager.convAutoPriorityForPDF answers one of these, or 0 when it cannot tell
+        public enum ConvPriority
+        {
+            ImageConv = 1,
+            BetterImgF = 2
+        }
+
         public static string inifile = "\\EPsetting.ini";
         public static string encryptKey = "";
         public static Assembly myAssembly = Assembly.GetEntryAssembly();
