@@ -181,6 +181,7 @@ namespace epSettingApp
                     }
 
                     int tz_count = 0;
+                    bool id_matched = false;
                     // This path is relative to the current working directory, not to the
                     // executable's folder like the INI file. Each row needs at least four
                     // comma-separated columns, or the indexing throws into the fallback below.
@@ -201,15 +202,15 @@ namespace epSettingApp
                                 EPsetting_Timezone.Items.Add("UTC " + row[0] + row[3] + " (" + row[2] + ")");
                             }
 
-                            // Every matching row overwrites SelectedIndex, so the last match in
-                            // the file wins. A later row that matches only the offset replaces an
-                            // earlier row that matched the zone id.
+                            // A row that matches the zone id wins. Among rows that match only
+                            // the offset, the last one in the file wins, until a zone id matches.
                             if (localZoneInfo.Id == row[3])
                             {
                                 EPsetting_Timezone.SelectedIndex = tz_count;
+                                id_matched = true;
                             }
                             else
-                            if (now_offset == row[0])
+                            if (now_offset == row[0] && !id_matched)
                             {
                                 EPsetting_Timezone.SelectedIndex = tz_count;
                             }
