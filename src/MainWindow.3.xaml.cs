@@ -505,7 +505,7 @@ namespace epSettingApp
                 }
                 catch
                 {
-                    ep_sta_set.Timezone = "Asia/Tokyo";
+                    ep_set.Timezone = "Asia/Tokyo";
                 }
 
                 if (EPsetting_TemperetureMode.SelectedIndex == 0)
@@ -965,6 +965,257 @@ namespace epSettingApp
                 EPsetting_WiFi_802_Enable.IsEnabled = true;
                 EPsetting_WiFi_802_Enable.IsOn = false;
                 EPsetting_WiFi_802_items.Visibility = Visibility.Hidden;
+            }
+        }
+        private void Btn_WiFi_802_load()
+        {
+            if (ep_set.WiFiSetting.WiFi_802_Auth == "EAP-TLS")
+            {
+                EPsetting_WiFi_802_auth.SelectedIndex = 0;
+            }
+            else
+            {
+                EPsetting_WiFi_802_auth.SelectedIndex = 1;
+            }
+            EPsetting_WiFi_802_user.Text = ep_set.WiFiSetting.WiFi_802_User;
+            EPsetting_WiFi_802_PW.Password = ep_set.WiFiSetting.WiFi_802_PW;
+            // Status and dates are the panel's report; they are shown only and never saved.
+            EPsetting_WiFi_802_status.Content = ep_set.WiFiSetting.WiFi_802_Status;
+            EPsetting_WiFi_802_statusDate.Content = ep_set.WiFiSetting.WiFi_802_Valid_Date_From + " - " + ep_set.WiFiSetting.WiFi_802_Valid_Date_To;
+            if (ep_set.WiFiSetting.WiFi_802_Delete == "on")
+            {
+                EPsetting_WiFi_802_client_delete.IsOn = true;
+            }
+            else
+            {
+                EPsetting_WiFi_802_client_delete.IsOn = false;
+            }
+            EPsetting_WiFi_802_file.Text = "";
+            EPsetting_WiFi_802_key_PW.Password = ep_set.WiFiSetting.WiFi_802_Key_PW;
+            if (ep_set.WiFiSetting.WiFi_802_Server_Enable == "on")
+            {
+                EPsetting_WiFi_802_server_Enable.IsOn = true;
+            }
+            else
+            {
+                EPsetting_WiFi_802_server_Enable.IsOn = false;
+            }
+            EPsetting_WiFi_802_server_domain.Text = ep_set.WiFiSetting.WiFi_802_Server_Domain;
+            EPsetting_WiFi_802_server_status.Content = ep_set.WiFiSetting.WiFi_802_Server_Status;
+            EPsetting_WiFi_802_server_statusDate.Content = ep_set.WiFiSetting.WiFi_802_Server_Valid_Date_From + " - " + ep_set.WiFiSetting.WiFi_802_Server_Valid_Date_To;
+            if (ep_set.WiFiSetting.WiFi_802_Server_Delete == "on")
+            {
+                EPsetting_WiFi_802_server_delete.IsOn = true;
+            }
+            else
+            {
+                EPsetting_WiFi_802_server_delete.IsOn = false;
+            }
+            EPsetting_WiFi_802_server_file.Text = "";
+        }
+        private void Btn_WiFi_802_save()
+        {
+            if (EPsetting_WiFi_802_Enable.IsOn == true)
+            {
+                ep_set.WiFiSetting.WiFi_802_Auth = EPsetting_WiFi_802_auth.Text;
+                ep_set.WiFiSetting.WiFi_802_User = EPsetting_WiFi_802_user.Text;
+                ep_set.WiFiSetting.WiFi_802_PW = EPsetting_WiFi_802_PW.Password;
+                if (EPsetting_WiFi_802_client_delete.IsOn == true)
+                {
+                    ep_set.WiFiSetting.WiFi_802_Delete = "on";
+                }
+                else
+                {
+                    ep_set.WiFiSetting.WiFi_802_Delete = "off";
+                }
+                // The certificate travels inside the settings file as base64; an empty box sends
+                // no certificate.
+                if (EPsetting_WiFi_802_file.Text.Length != 0)
+                {
+                    ep_set.WiFiSetting.WiFi_802_KeyFile = Convert.ToBase64String(File.ReadAllBytes(EPsetting_WiFi_802_file.Text));
+                }
+                else
+                {
+                    ep_set.WiFiSetting.WiFi_802_KeyFile = "";
+                }
+                ep_set.WiFiSetting.WiFi_802_Key_PW = EPsetting_WiFi_802_key_PW.Password;
+                if (EPsetting_WiFi_802_server_Enable.IsOn == true)
+                {
+                    ep_set.WiFiSetting.WiFi_802_Server_Enable = "on";
+                }
+                else
+                {
+                    ep_set.WiFiSetting.WiFi_802_Server_Enable = "off";
+                }
+                ep_set.WiFiSetting.WiFi_802_Server_Domain = EPsetting_WiFi_802_server_domain.Text;
+                if (EPsetting_WiFi_802_server_delete.IsOn == true)
+                {
+                    ep_set.WiFiSetting.WiFi_802_Server_Delete = "on";
+                }
+                else
+                {
+                    ep_set.WiFiSetting.WiFi_802_Server_Delete = "off";
+                }
+                if (EPsetting_WiFi_802_server_file.Text.Length != 0)
+                {
+                    ep_set.WiFiSetting.WiFi_802_Server_KeyFile = Convert.ToBase64String(File.ReadAllBytes(EPsetting_WiFi_802_server_file.Text));
+                }
+                else
+                {
+                    ep_set.WiFiSetting.WiFi_802_Server_KeyFile = "";
+                }
+            }
+        }
+        private void EPsetting_WiFi_802_Enable_Checked(object sender, RoutedEventArgs e)
+        {
+            if (EPsetting_WiFi_802_Enable.IsOn == true)
+            {
+                EPsetting_WiFi_802_items.Visibility = Visibility.Visible;
+            }
+            else
+            {
+                EPsetting_WiFi_802_items.Visibility = Visibility.Collapsed;
+            }
+        }
+        private void EPsetting_WiFi_802_auth_changed(object sender, SelectionChangedEventArgs e)
+        {
+            // Same split as EPsetting_WiFiSecurity_changed, taken from the current entry.
+            if (EPsetting_WiFi_802_auth.SelectedIndex == 0)
+            {
+                EPsetting_WiFi_802_PW.IsEnabled = false;
+                EPsetting_WiFi_802_PW_text.IsEnabled = false;
+                EPsetting_WiFi_802_PW_check.IsEnabled = false;
+                EPsetting_WiFi_802_status.IsEnabled = true;
+                EPsetting_WiFi_802_client_delete.IsEnabled = true;
+                EPsetting_WiFi_802_file.IsEnabled = true;
+                EPsetting_WiFi_802_key_PW.IsEnabled = true;
+                EPsetting_WiFi_802_key_PW_text.IsEnabled = true;
+                EPsetting_WiFi_802_key_PW_check.IsEnabled = true;
+                Btn_WiFi_802_client_file.IsEnabled = true;
+            }
+            else
+            {
+                EPsetting_WiFi_802_PW.IsEnabled = true;
+                EPsetting_WiFi_802_PW_text.IsEnabled = true;
+                EPsetting_WiFi_802_PW_check.IsEnabled = true;
+                EPsetting_WiFi_802_status.IsEnabled = false;
+                EPsetting_WiFi_802_client_delete.IsEnabled = false;
+                EPsetting_WiFi_802_file.IsEnabled = false;
+                EPsetting_WiFi_802_key_PW.IsEnabled = false;
+                EPsetting_WiFi_802_key_PW_text.IsEnabled = false;
+                EPsetting_WiFi_802_key_PW_check.IsEnabled = false;
+                Btn_WiFi_802_client_file.IsEnabled = false;
+            }
+        }
+        private void EPsetting_WiFi_802_client_PW_checked(object sender, RoutedEventArgs e)
+        {
+            if (EPsetting_WiFi_802_PW_check.IsChecked == true)
+            {
+                EPsetting_WiFi_802_PW_text.Visibility = Visibility.Visible;
+                EPsetting_WiFi_802_PW_text.Text = EPsetting_WiFi_802_PW.Password;
+            }
+            else
+            {
+                EPsetting_WiFi_802_PW_text.Visibility = Visibility.Hidden;
+            }
+        }
+        private void EPsetting_WiFi_802_key_PW_checked(object sender, RoutedEventArgs e)
+        {
+            if (EPsetting_WiFi_802_key_PW_check.IsChecked == true)
+            {
+                EPsetting_WiFi_802_key_PW_text.Visibility = Visibility.Visible;
+                EPsetting_WiFi_802_key_PW_text.Text = EPsetting_WiFi_802_key_PW.Password;
+            }
+            else
+            {
+                EPsetting_WiFi_802_key_PW_text.Visibility = Visibility.Hidden;
+            }
+        }
+        private void EPsetting_WiFi_802_delete_client_Checked(object sender, RoutedEventArgs e)
+        {
+            if (EPsetting_WiFi_802_client_delete.IsOn == true)
+            {
+                Btn_WiFi_802_client_file.IsEnabled = false;
+                EPsetting_WiFi_802_file.IsEnabled = false;
+                EPsetting_WiFi_802_key_PW.IsEnabled = false;
+                EPsetting_WiFi_802_key_PW_text.IsEnabled = false;
+                EPsetting_WiFi_802_key_PW_check.IsEnabled = false;
+            }
+            else
+            {
+                Btn_WiFi_802_client_file.IsEnabled = true;
+                EPsetting_WiFi_802_file.IsEnabled = true;
+                EPsetting_WiFi_802_key_PW.IsEnabled = true;
+                EPsetting_WiFi_802_key_PW_text.IsEnabled = true;
+                EPsetting_WiFi_802_key_PW_check.IsEnabled = true;
+            }
+        }
+        private void EPsetting_WiFi_802_server_Enable_Checked(object sender, RoutedEventArgs e)
+        {
+            if (EPsetting_WiFi_802_server_Enable.IsOn == true)
+            {
+                EPsetting_WiFi_802_server_status.IsEnabled = true;
+                EPsetting_WiFi_802_server_statusDate.IsEnabled = true;
+                EPsetting_WiFi_802_server_delete.IsEnabled = true;
+                Btn_WiFi_802_server_file.IsEnabled = true;
+                EPsetting_WiFi_802_server_file.IsEnabled = true;
+                EPsetting_WiFi_802_server_domain.IsEnabled = true;
+            }
+            else
+            {
+                EPsetting_WiFi_802_server_status.IsEnabled = false;
+                EPsetting_WiFi_802_server_statusDate.IsEnabled = false;
+                EPsetting_WiFi_802_server_delete.IsEnabled = false;
+                Btn_WiFi_802_server_file.IsEnabled = false;
+                EPsetting_WiFi_802_server_file.IsEnabled = false;
+                EPsetting_WiFi_802_server_domain.IsEnabled = false;
+            }
+        }
+        private void EPsetting_WiFi_802_delete_server_Checked(object sender, RoutedEventArgs e)
+        {
+            if (EPsetting_WiFi_802_server_delete.IsOn == true)
+            {
+                Btn_WiFi_802_server_file.IsEnabled = false;
+                EPsetting_WiFi_802_server_file.IsEnabled = false;
+            }
+            else
+            {
+                Btn_WiFi_802_server_file.IsEnabled = true;
+                EPsetting_WiFi_802_server_file.IsEnabled = true;
+            }
+        }
+        private void Btn_WiFi_802_Add_file_Click(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                Microsoft.Win32.OpenFileDialog openFileDialog = new Microsoft.Win32.OpenFileDialog();
+                openFileDialog.Filter = "Client certificate (*.p12;*.pfx)|*.p12;*.pfx|All files (*.*)|*.*";
+                openFileDialog.Title = "ファイルを選択 (Select file.)";
+                if (openFileDialog.ShowDialog() == true)
+                {
+                    EPsetting_WiFi_802_file.Text = openFileDialog.FileName;
+                }
+            }
+            catch (Exception)
+            {
+                Log("Btn_WiFi_802_Add_file_Click : error");
+            }
+        }
+        private void Btn_WiFi_802_server_Add_file_Click(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                Microsoft.Win32.OpenFileDialog openFileDialog = new Microsoft.Win32.OpenFileDialog();
+                openFileDialog.Filter = "CA certificate (*.cer;*.crt;*.pem)|*.cer;*.crt;*.pem|All files (*.*)|*.*";
+                openFileDialog.Title = "ファイルを選択 (Select file.)";
+                if (openFileDialog.ShowDialog() == true)
+                {
+                    EPsetting_WiFi_802_server_file.Text = openFileDialog.FileName;
+                }
+            }
+            catch (Exception)
+            {
+                Log("Btn_WiFi_802_server_Add_file_Click : error");
             }
         }
     }

@@ -1,8 +1,10 @@
+using Ionic.Zip;
 using MahApps.Metro.Controls;
 using System;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
+using System.Security.Cryptography;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Windows;
@@ -373,6 +375,8 @@ namespace epSettingApp {
             }
         }
 
+        private const int KeyLength = 16;
+
         private static byte[] GenerateByteKey(string password) {
             byte[] keys = Encoding.UTF8.GetBytes(password);
             byte[] keys2 = new byte[KeyLength];
@@ -430,6 +434,60 @@ namespace epSettingApp {
                 }
             }
         }
+        public static string CalcSHA256(string text) {
+            using (SHA256 sha256 = SHA256.Create()) {
+                StringBuilder strBuilder = new StringBuilder();
+                foreach (byte b in sha256.ComputeHash(Encoding.UTF8.GetBytes(text))) {
+                    strBuilder.Append(b.ToString("x2"));
+                }
+                return strBuilder.ToString();
+            }
+        }
+
+        /// <summary>
+        /// source is a file or a folder (every file in it, without subfolders). The archive is
+        /// written to Path.Combine(folder of source, zipName), replacing an existing one; "" means
+        /// no password.
+        /// </summary>
+        public static bool Zip_fromFile(string source, string zipName, string password) {
+            try {
+                string zipPath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(source), zipName);
+                if (File.Exists(zipPath)) {
+                    File.Delete(zipPath);
+                }
+                using (ZipFile zip = new ZipFile()) {
+                    if (password != "") {
+                        zip.Password = password;
+                    }
+                    if (Directory.Exists(source)) {
+                        zip.AddFiles(Directory.GetFiles(source), false, "");
+                    }
+                    else {
+                        zip.AddFile(source, "");
+                    }
+                    zip.Save(zipPath);
+                }
+                return true;
+            }
+            catch {
+                Log("Zip_fromFile(" + zipName + ") : error");
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Extracts every entry into tmpDir2 and returns tmpDir2 without its trailing backslash.
+        /// A missing or wrong password throws, so callers can try the next key.
+        /// </summary>
+        public string Unzip_toFile(string zipPath, string password) {
+            using (ZipFile zip = ZipFile.Read(zipPath)) {
+                foreach (ZipEntry entry in zip) {
+                    entry.ExtractWithPassword(tmpDir2, ExtractExistingFileAction.OverwriteSilently, password == "" ? null : password);
+                }
+            }
+            return tmpDir2.TrimEnd('\\');
+        }
+
         private void Btn_Setting_AllReset_Click(object sender, RoutedEventArgs e) {
             MsgDialog msgd = new MsgDialog();
             msgd.Owner = this;
@@ -479,6 +537,9 @@ namespace epSettingApp {
         }
 
         #region Others
+        private int colorTestFlag, colorTestFlag1, colorTestFlag2, colorTestFlag3, colorTestFlag4;
+        private bool _contentLoaded;
+
         public static void Log(string logMessage) {
             try {
                 using (StreamWriter w = new StreamWriter(logfile, true)) {
@@ -569,6 +630,79 @@ namespace epSettingApp {
                 return false;
             }
             return false;
+        }
+
+        private void Color_test_131_Click(object sender, RoutedEventArgs e) {
+            Send_ColorTest("131");
+        }
+
+        private void Color_test_251_Click(object sender, RoutedEventArgs e) {
+            Send_ColorTest("251");
+        }
+
+        // Sends the colour test number as image_test.zip; Timer_Tick_result (Tag "image") awaits Result_image_test.txt.
+        private void Send_ColorTest(string testNo) {
+            try {
+                if (DeviceSelect.CheckEPdevice().Contains("EP-")) {
+                    int useEncrypt = 0;
+                    if (File.Exists(inifile)) {
+                        useEncrypt = int.Parse(GetValueString("SETTINGS", "UseEncrypt", inifile));
+                    }
+                    MsgDialog msgd = new MsgDialog();
+                    msgd.Owner = this;
+                    msgd.msgDialog.Content = this.Resources["str_sendCommand"];
+                    msgd.btn_OK.Content = this.Resources["str_send"];
+                    bool? dr = msgd.ShowDialog();
+                    if (dr == true) {
+                        string testfile = tmpDir2 + "image_test.dat";
+                        using (StreamWriter sw = new StreamWriter(testfile, false, Encoding.UTF8)) {
+                            sw.WriteLine(testNo);
+                        }
+
+                        if (useEncrypt == 1) {
+                            EncryptControl_unzip encrypt_dlg = new EncryptControl_unzip();
+                            encrypt_dlg.Owner = this;
+                            dr = encrypt_dlg.ShowDialog();
+                            if (dr == true) {
+                                Zip_fromFile(testfile, "image_test.zip", encryptKey);
+                            }
+                            else {
+                                return;
+                            }
+                        }
+                        else {
+                            Zip_fromFile(testfile, "image_test.zip", "");
+                        }
+
+                        EP_setting_delete("ConfigurationService\\Operation", "Result_image_test.txt");
+
+                        if (EP_setting_upload("ConfigurationService\\Operation", "image_test.zip") == true) {
+                            Log("Image test send : " + testNo);
+                            MsgDialog2 msgd2 = new MsgDialog2();
+                            msgd2.Owner = this;
+                            msgd2.msgDialog2.Content = this.Resources["str_sendCompleted"];
+                            dr = msgd2.ShowDialog();
+                            if (dr == true) {
+                                timer2.Tick -= Timer_Tick_result;
+                                timer2.Tick += new EventHandler(Timer_Tick_result);
+                                timer2.Interval = new TimeSpan(0, 0, 2);
+                                timer2.Tag = "image";
+                                timercount = 0;
+                                timer2.Start();
+                            }
+                        }
+                    }
+                }
+                else {
+                    MsgDialog2 msgd2 = new MsgDialog2();
+                    msgd2.Owner = this;
+                    msgd2.msgDialog2.Content = this.Resources["str_connectError"];
+                    msgd2.ShowDialog();
+                }
+            }
+            catch {
+                Log("Send_ColorTest : error");
+            }
         }
 
         private void ColorTest_flag(object sender, MouseButtonEventArgs e) {

@@ -589,6 +589,9 @@ namespace epSettingApp
             }
         }
 
+        // AES-256 key of the FTP, HTTP and proxy passwords in the e-Signage settings file
+        private const string AesKey = "ckVOO5z26OzXGg63XpztMv904PaIL3l8";
+
         private string Encrypt(string text)
         {
             if (text.Length > 0)
@@ -751,6 +754,107 @@ namespace epSettingApp
             catch
             {
             }
+        }
+
+        private void BtnESSettings_get_Click(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                var dev_window = new DeviceSelect();
+                dev_window.Owner = this;
+                if (dev_window.ShowDialog() == true)
+                {
+                    Log("ESSettings_get : " + dev_window.selected_device);
+                    switch (dev_window.selected_device)
+                    {
+                        case 0:    // USB
+                            if (DeviceSelect.CheckUSBdevice() == "")
+                            {
+                                var dlg = new MsgDialog2();
+                                dlg.Owner = this;
+                                dlg.msgDialog2.Content = Resources["str_noUSB"];
+                                dlg.ShowDialog();
+                            }
+                            else
+                            {
+                                EP_ESsetting_loadFromUSB();
+                            }
+                            break;
+                        case 1:    // e-Platform
+                            EPSettings_get("es");
+                            break;
+                        case 2:    // Other
+                            ESsettings_load();
+                            break;
+                        default:
+                            break;
+                    }
+                }
+            }
+            catch { }
+        }
+
+        private string ESsettings_load()
+        {
+            encryptKey = "";
+            try
+            {
+                var openFileDialog = new Microsoft.Win32.OpenFileDialog();
+                openFileDialog.Filter = "Setting file |Configuration_e-Signage_setting.dat;Configuration_e-Signage_setting*.zip|All files (*.*)|*.*";
+                openFileDialog.Title = "ファイルを選択 (Select file.)";
+                if (openFileDialog.ShowDialog() == true)
+                {
+                    ES_setting_path.Text = System.IO.Path.GetFullPath(openFileDialog.FileName);
+                    ES_setting_path.Foreground = new SolidColorBrush(Colors.Black);
+                    if (GetESsettingsData_fromFile(openFileDialog.FileName))
+                    {
+                        var dlg = new MsgDialog2();
+                        dlg.Owner = this;
+                        dlg.msgDialog2.Content = Resources["str_load_completed"];
+                        dlg.ShowDialog();
+
+                        ESsetting_path = ES_setting_path.Text;
+                        return openFileDialog.FileName;
+                    }
+                    else
+                    {
+                        var dlg = new MsgDialog2();
+                        dlg.Owner = this;
+                        dlg.msgDialog2.Content = Resources["str_load_failed"];
+                        dlg.ShowDialog();
+                    }
+                }
+            }
+            catch (Exception)
+            {
+
+            }
+            return null;
+        }
+
+        private void ESsetting_SettingReset_Click(object sender, RoutedEventArgs e)
+        {
+            var msgd = new MsgDialog();
+            msgd.Owner = this;
+            msgd.msgDialog.Content = Resources["str_ESsettingReset"];
+            msgd.btn_OK.Content = Resources["str_Reset"];
+            if (msgd.ShowDialog() == true)
+            {
+                ESsettings_clear();
+            }
+        }
+
+        private void ESsettings_clear()
+        {
+            try
+            {
+                // "_default" in the name makes GetESsettingsData_fromFile read it whole (Parse_ES).
+                GetESsettingsData_fromFile(tmpDir0 + "\\Configuration_e-Signage_setting_default.dat");
+
+                ES_setting_path.Text = (string)Resources["str_noSettingFile"];
+                ES_setting_path.Foreground = new SolidColorBrush(Colors.Gray);
+            }
+            catch { }
         }
 
 
