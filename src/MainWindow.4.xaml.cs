@@ -149,6 +149,121 @@ namespace epSettingApp
             }
         }
 
+        private void Btn_imageListDel_Click(object sender, RoutedEventArgs e)
+        {
+            if (EP_SSsetting_imageList.SelectedItems.Count > 1)
+            {
+                Btn_imageListDel_Multi(EP_SSsetting_imageList.SelectedItems.Count);
+            }
+            else
+            {
+                Btn_imageListDel();
+            }
+        }
+
+        /// <summary>
+        /// Images are copied into tmpDir and only their file names go into the list. PDFs with text
+        /// go to mutool (PDF_Load), others to Windows' own PDF renderer.
+        /// </summary>
+        private async void Btn_imageListAdd_Click(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                Microsoft.Win32.OpenFileDialog openFileDialog = new Microsoft.Win32.OpenFileDialog();
+                openFileDialog.Multiselect = true;
+                openFileDialog.Filter = "Image / PDF file (*.png;*.jpg;*.jpeg;*.bmp;*.pdf)|*.png;*.jpg;*.jpeg;*.bmp;*.pdf";
+                openFileDialog.Title = "ファイルを選択 (Select file.)";
+                if (openFileDialog.ShowDialog() == true)
+                {
+                    foreach (string fileName in openFileDialog.FileNames)
+                    {
+                        if (System.IO.Path.GetExtension(fileName).ToLower() == ".pdf")
+                        {
+                            // Image-only pages, a missing mutool.exe or a ".PDF" name give
+                            // another value, and Windows' own PDF renderer is used.
+                            if (PdfManager.convAutoPriorityForPDF(fileName, 1) == (int)ConvPriority.BetterImgF)
+                            {
+                                PDF_Load(fileName);
+                            }
+                            else
+                            {
+                                await EP_SSsetting_ReadPDFtoImage(fileName);
+                            }
+                        }
+                        else
+                        {
+                            string name = System.IO.Path.GetFileName(fileName);
+                            File.Copy(fileName, tmpDir + name, true);
+                            if (!imageLists.Contains(name))
+                            {
+                                imageLists.Add(name);
+                            }
+                        }
+                    }
+                    EP_SSsetting_imageList.SelectedIndex = imageLists.Count - 1;
+                }
+            }
+            catch
+            {
+                Log("Btn_imageListAdd_Click : error");
+            }
+        }
+
+        private void Up_Click(object sender, RoutedEventArgs e)
+        {
+            int ind = EP_SSsetting_imageList.SelectedIndex;
+            if (ind > 0)
+            {
+                imageLists.Move(ind, ind - 1);
+                EP_SSsetting_imageList.SelectedIndex = ind - 1;
+            }
+        }
+
+        private void Down_Click(object sender, RoutedEventArgs e)
+        {
+            int ind = EP_SSsetting_imageList.SelectedIndex;
+            if (ind >= 0 && ind < imageLists.Count - 1)
+            {
+                imageLists.Move(ind, ind + 1);
+                EP_SSsetting_imageList.SelectedIndex = ind + 1;
+            }
+        }
+
+        private void ImageList_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            ImageList_ImageView(EP_SSsetting_rotation.SelectedIndex, EP_SSsetting_imageList.SelectedIndex);
+        }
+
+        /// <summary>
+        /// PDF_ImageView reads the rotation from EP_SSsetting_rotation itself and ends the
+        /// initialisation, so the image is handed over after BeginInit. OnLoad reads the file at
+        /// once and leaves it deletable; IgnoreImageCache shows a file that has since been
+        /// replaced under the same name as it is now.
+        /// </summary>
+        private void ImageList_ImageView(int rotation, int index)
+        {
+            try
+            {
+                if (imageLists == null || index < 0)
+                {
+                    prev_image.Source = null;
+                    prev_image_p.Source = null;
+                    return;
+                }
+
+                var bmpImage = new BitmapImage();
+                bmpImage.BeginInit();
+                bmpImage.UriSource = new Uri(System.IO.Path.Combine(tmpDir, imageLists[index]));
+                bmpImage.CacheOption = BitmapCacheOption.OnLoad;
+                bmpImage.CreateOptions = BitmapCreateOptions.IgnoreImageCache;
+                PDF_ImageView(bmpImage);
+            }
+            catch
+            {
+                Log("ImageList_ImageView : error");
+            }
+        }
+
         private void ImageRotation_selected(object sender, SelectionChangedEventArgs e)
         {
             ImageList_ImageView(EP_SSsetting_rotation.SelectedIndex, EP_SSsetting_imageList.SelectedIndex);
@@ -187,6 +302,239 @@ namespace epSettingApp
             }
 
             ImageList_ImageView(EP_SSsetting_rotation.SelectedIndex, EP_SSsetting_imageList.SelectedIndex);
+        }
+
+        /// <summary>
+        /// A zip is unpacked into tmpDir2 and its config.json is read; any other file is read as
+        /// the settings themselves. The images it lists that stand beside it are copied into
+        /// tmpDir, unless it already lies there (after a download from the display).
+        /// </summary>
+        private bool GetSSsettingData_fromFile(string fileName)
+        {
+            try
+            {
+                if (!File.Exists(fileName))
+                {
+                    Log("GetSSsettingData_fromFile(" + fileName + ") : not found");
+                    return false;
+                }
+
+                // Matches ".zip" anywhere in the path, as in GetSettingsData_fromFile.
+                if (fileName.Contains(".zip"))
+                {
+                    try
+                    {
+                        // Tries the zip without a password first, then with the current
+                        // encryptKey, then prompts for one.
+                        fileName = Unzip_toFile(fileName, "") + "\\config.json";
+                    }
+                    catch
+                    {
+                        try
+                        {
+                            fileName = Unzip_toFile(fileName, encryptKey) + "\\config.json";
+                        }
+                        catch
+                        {
+                            var encdialog = new EncryptControl_unzip() { Owner = this };
+                            if (encdialog.ShowDialog() == true)
+                            {
+                                fileName = Unzip_toFile(fileName, encryptKey) + "\\config.json";
+                            }
+                        }
+                    }
+                }
+
+                JsonCreator js = new JsonCreator();
+                ep_SSset = js.Parse_SS(fileName);
+
+                string folder = System.IO.Path.GetFullPath(System.IO.Path.GetDirectoryName(fileName) + "\\");
+                if (!string.Equals(folder, tmpDir, StringComparison.OrdinalIgnoreCase))
+                {
+                    foreach (string image in ep_SSset.imageList)
+                    {
+                        if (File.Exists(folder + image))
+                        {
+                            File.Copy(folder + image, tmpDir + image, true);
+                        }
+                    }
+                }
+
+                EP_SSsetting_autoSlide.IsOn = ep_SSset.autoSlide;
+                // The interval is kept in seconds; 5400 shows 1 hour and 30 minutes.
+                EP_SSsetting_intervalh.SelectedIndex = ep_SSset.interval / 3600;
+                EP_SSsetting_interval.SelectedIndex = ep_SSset.interval % 3600 / 60;
+
+                // BtnSave2_Click's mapping read backwards: 0 to 0, 270 to 1, 90 to 2, 180 to 3.
+                switch (ep_SSset.rotation)
+                {
+                    case 0:
+                        EP_SSsetting_rotation.SelectedIndex = 0;
+                        break;
+                    case 270:
+                        EP_SSsetting_rotation.SelectedIndex = 1;
+                        break;
+                    case 90:
+                        EP_SSsetting_rotation.SelectedIndex = 2;
+                        break;
+                    case 180:
+                        EP_SSsetting_rotation.SelectedIndex = 3;
+                        break;
+                    default:
+                        break;
+                }
+                EP_SSsetting_PowerSaveMode.IsOn = ep_SSset.sleepable;
+
+                imageLists = new ObservableCollection<string>(ep_SSset.imageList);
+                EP_SSsetting_imageList.ItemsSource = imageLists;
+                EP_SSsetting_imageList.SelectedIndex = 0;
+
+                return true;
+            }
+            catch
+            {
+                Log("GetSSsettingData_fromFile(" + fileName + ") : error");
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Empties tmpDir, loads the default slideshow settings and marks that no file is loaded.
+        /// </summary>
+        private void EP_SSsetting_clear()
+        {
+            try
+            {
+                try
+                {
+                    DirectoryInfo dir = new DirectoryInfo(tmpDir);
+                    foreach (FileInfo file in dir.EnumerateFiles())
+                    {
+                        file.Delete();
+                    }
+                }
+                catch { }
+
+                GetSSsettingData_fromFile(tmpDir0 + "\\config_default.json");
+
+                prev_image.Source = null;
+                prev_image_p.Source = null;
+                EP_SSsetting_filepath = "";
+                // Gray text marks that no file is loaded; a load sets it back to black.
+                EP_SSsetting_path.Text = (string)Resources["str_noSettingFileSlide"];
+                EP_SSsetting_path.Foreground = new SolidColorBrush(Colors.Gray);
+            }
+            catch { }
+        }
+
+        /// <summary>
+        /// Opens the device picker: 0 loads from the USB stick, 1 downloads from the display and 2
+        /// loads a file.
+        /// </summary>
+        private void BtnEP_SSsetting_get_Click(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                DeviceSelect dev_window = new DeviceSelect();
+                dev_window.Owner = this;
+                if (dev_window.ShowDialog() == true)
+                {
+                    Log("EP_SSsetting_get : " + dev_window.selected_device);
+                    switch (dev_window.selected_device)
+                    {
+                        case 0:
+                            if (DeviceSelect.CheckUSBdevice() == "")
+                            {
+                                MsgDialog2 msgbox = new MsgDialog2();
+                                msgbox.Owner = this;
+                                msgbox.msgDialog2.Content = Resources["str_noUSB"];
+                                msgbox.ShowDialog();
+                            }
+                            else
+                            {
+                                EP_SSsetting_clear();
+                                EP_SSsetting_loadFromUSB("Slideshow", "config.json");
+                            }
+                            break;
+                        case 1:
+                            if (DeviceSelect.CheckEPdevice().Contains("EP-"))
+                            {
+                                EP_SSsetting_clear();
+                                // The download shows its own message when it fails.
+                                if (EP_SSsetting_download("Slideshow", "config.json"))
+                                {
+                                    if (GetSSsettingData_fromFile(EP_SSsetting_filepath))
+                                    {
+                                        MsgDialog2 msgbox = new MsgDialog2();
+                                        msgbox.Owner = this;
+                                        msgbox.msgDialog2.Content = Resources["str_load_settingCompleted"];
+                                        msgbox.ShowDialog();
+                                    }
+                                    else
+                                    {
+                                        MsgDialog2 msgbox = new MsgDialog2();
+                                        msgbox.Owner = this;
+                                        msgbox.msgDialog2.Content = Resources["str_load_settingFailed"];
+                                        msgbox.ShowDialog();
+                                    }
+                                }
+                            }
+                            else
+                            {
+                                MsgDialog2 msgbox = new MsgDialog2();
+                                msgbox.Owner = this;
+                                msgbox.msgDialog2.Content = Resources["str_connectError"];
+                                msgbox.ShowDialog();
+                            }
+                            break;
+                        case 2:
+                            // Cleared so a key from an earlier load does not carry over to this
+                            // file.
+                            encryptKey = "";
+                            Microsoft.Win32.OpenFileDialog openFileDialog = new Microsoft.Win32.OpenFileDialog();
+                            openFileDialog.Filter = "Slideshow settings file |config.json;Configuration_SlideShow_setting.zip|All files (*.*)|*.*";
+                            openFileDialog.Title = "ファイルを選択 (Select file.)";
+                            if (openFileDialog.ShowDialog() == true)
+                            {
+                                EP_SSsetting_clear();
+                                EP_SSsetting_path.Text = System.IO.Path.GetFullPath(openFileDialog.FileName);
+                                EP_SSsetting_path.Foreground = new SolidColorBrush(Colors.Black);
+                                EP_SSsetting_filepath = EP_SSsetting_path.Text;
+                                if (GetSSsettingData_fromFile(openFileDialog.FileName))
+                                {
+                                    MsgDialog2 msgbox = new MsgDialog2();
+                                    msgbox.Owner = this;
+                                    msgbox.msgDialog2.Content = Resources["str_load_completed"];
+                                    msgbox.ShowDialog();
+                                }
+                                else
+                                {
+                                    MsgDialog2 msgbox = new MsgDialog2();
+                                    msgbox.Owner = this;
+                                    msgbox.msgDialog2.Content = Resources["str_load_failed"];
+                                    msgbox.ShowDialog();
+                                }
+                            }
+                            break;
+                        default:
+                            break;
+                    }
+                }
+            }
+            catch { }
+        }
+
+        private void BtnEP_SSsetting_clear_Click(object sender, RoutedEventArgs e)
+        {
+            MsgDialog msgd = new MsgDialog();
+            msgd.Owner = this;
+            msgd.msgDialog.Content = this.Resources["str_SSsettingReset"];
+            msgd.btn_OK.Content = this.Resources["str_Reset"];
+            bool? dr = msgd.ShowDialog();
+            if (dr == true)
+            {
+                EP_SSsetting_clear();
+            }
         }
 
         private void BtnSave2_Click(object sender, RoutedEventArgs e)
@@ -897,6 +1245,123 @@ namespace epSettingApp
         }
 
         /// <summary>
+        /// Downloads filename from foldername (such as ConfigurationService\Operation) on an "EP-"
+        /// device into tmpDir2. The polls call it every 2 seconds while a reply is awaited, so it
+        /// shows no message; true only when the file was downloaded.
+        /// </summary>
+        private bool EP_setting_download(string foldername, string filename)
+        {
+            bool Completed = false;
+            try
+            {
+                var pd_collection = new PortableDeviceCollection();
+                pd_collection.Refresh();
+
+                foreach (PortableDevice device in pd_collection)
+                {
+                    try
+                    {
+                        device.Connect();
+
+                        if (device.FriendlyName.Contains("EP-"))
+                        {
+                            foreach (var portableDeviceObject in device.GetContents().Files)
+                            {
+                                if (portableDeviceObject is PortableDeviceFolder && DisplayFolderContents_Operation(device, (PortableDeviceFolder)portableDeviceObject, foldername, filename, "download"))
+                                {
+                                    Completed = true;
+                                    Log("EP_setting_download(" + filename + ") : success");
+                                    break;
+                                }
+                            }
+                        }
+                        device.Disconnect();
+                    }
+                    catch
+                    {
+                        Log("EP_setting_download(" + filename + ") : error");
+                    }
+                }
+            }
+            catch
+            {
+                Log("EP_setting_download(" + filename + ") : error");
+            }
+            return Completed;
+        }
+
+        /// <summary>
+        /// Deletes filename in foldername when it is there. True when the folder was reached, even
+        /// if it held no such file.
+        /// </summary>
+        private bool EP_setting_delete(string foldername, string filename)
+        {
+            bool Completed = false;
+            try
+            {
+                var pd_collection = new PortableDeviceCollection();
+                pd_collection.Refresh();
+
+                foreach (PortableDevice device in pd_collection)
+                {
+                    try
+                    {
+                        device.Connect();
+
+                        if (device.FriendlyName.Contains("EP-"))
+                        {
+                            foreach (var portableDeviceObject in device.GetContents().Files)
+                            {
+                                if (portableDeviceObject is PortableDeviceFolder && DisplayFolderContents_Operation(device, (PortableDeviceFolder)portableDeviceObject, foldername, filename, "delete"))
+                                {
+                                    Completed = true;
+                                    Log("EP_setting_delete(" + filename + ") : success");
+                                    break;
+                                }
+                            }
+                        }
+                        device.Disconnect();
+                    }
+                    catch
+                    {
+                        Log("EP_setting_delete(" + filename + ") : error");
+                    }
+                }
+            }
+            catch
+            {
+                Log("EP_setting_delete(" + filename + ") : error");
+            }
+            return Completed;
+        }
+
+        /// <summary>
+        /// Sends tmpDir2 + filename into foldername. The delete pass runs first: it removes a file
+        /// of that name there and sets device_upload and Operation_folderid, which the upload
+        /// relies on.
+        /// </summary>
+        private bool EP_setting_upload(string foldername, string filename)
+        {
+            bool Completed = false;
+            try
+            {
+                if (EP_setting_delete(foldername, filename))
+                {
+                    device_upload.Connect();
+                    device_upload.UploadFile(Operation_folderid, tmpDir2 + filename);
+                    device_upload.Disconnect();
+                    Log("EP_setting_upload(" + filename + ") : success");
+                    Completed = true;
+                }
+            }
+            catch
+            {
+                Log("EP_setting_upload(" + filename + ") : error");
+            }
+            return Completed;
+        }
+
+        /// <summary>
         /// Updates the path box as a side effect. Only folders are descended into, and files at
         /// this level give false.
         /// </summary>
@@ -983,6 +1448,61 @@ namespace epSettingApp
                                 break;
                             }
                         }
+                    }
+                }
+                catch
+                {
+                    Log("DisplayFolderContents_Operation: error" + portableDeviceObject.Name);
+                }
+            }
+            return Completed;
+        }
+
+        /// <summary>
+        /// foldername is a backslash path: its first part is looked for in folder and the rest
+        /// below it. In the last folder, filename is downloaded into tmpDir2 ("download", true when
+        /// done) or deleted when there ("delete", true once the folder is reached).
+        /// </summary>
+        private bool DisplayFolderContents_Operation(PortableDevice device, PortableDeviceFolder folder, string foldername, string filename, string flag)
+        {
+            bool Completed = false;
+            string[] names = foldername.Split(new char[] { '\\' }, 2);
+
+            foreach (var portableDeviceObject in folder.Files)
+            {
+                try
+                {
+                    if (portableDeviceObject is PortableDeviceFolder && portableDeviceObject.Name == names[0])
+                    {
+                        if (names.Length > 1)
+                        {
+                            Completed = DisplayFolderContents_Operation(device, (PortableDeviceFolder)portableDeviceObject, names[1], filename, flag);
+                        }
+                        else
+                        {
+                            Operation_folderid = portableDeviceObject.Id;
+                            device_upload = device;
+                            Completed = (flag == "delete");
+
+                            foreach (var portableDeviceObject1 in ((PortableDeviceFolder)portableDeviceObject).Files)
+                            {
+                                if (portableDeviceObject1 is PortableDeviceFile && portableDeviceObject1.Name == filename)
+                                {
+                                    SettingsInfo_fileid = portableDeviceObject1.Id;
+                                    if (flag == "download")
+                                    {
+                                        device.DownloadFile((PortableDeviceFile)portableDeviceObject1, tmpDir2);
+                                        Completed = true;
+                                    }
+                                    else if (flag == "delete")
+                                    {
+                                        device.DeleteFile((PortableDeviceFile)portableDeviceObject1);
+                                    }
+                                    break;
+                                }
+                            }
+                        }
+                        break;
                     }
                 }
                 catch
