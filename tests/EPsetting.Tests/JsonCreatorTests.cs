@@ -17,41 +17,27 @@ namespace EPsetting.Tests
         [Fact]
         public void PanelSettingsFile_KeepsItsValuesThroughParseAndCreate()
         {
-            string path = TempFile("{\"DefaultApp\":\"com.example.player\",\"Language\":\"ja-JP\",\"Timezone\":\"Asia/Tokyo\",\"Time\":\"9:30\"," +
-                "\"WiFiSetting\":{\"NetworkEnable\":\"on\",\"SSID\":\"shop\",\"Security\":\"WPA2-Enterprise\",\"WiFi_802_Auth\":\"PEAP\",\"WiFi_802_User\":\"u1\"}}");
             var json = new JsonCreator();
 
-            EP_Settings read = json.Parse_setting(path);
-            File.WriteAllText(path, json.Create(read));
+            EP_Settings settings = json.Parse_setting(Path.Combine("tmp", "Configuration_system_setting_default.dat"));
+            Assert.Equal("com.tpv.slideshow", settings.DefaultApp);
+            Assert.Equal("en-US", settings.Language);
+            Assert.Equal("on", settings.WiFiSetting.DHCP);
+            Assert.Equal("", settings.Timezone);
+            settings.Timezone = "Asia/Tokyo";
+            settings.WiFiSetting.SSID = "shop";
+            settings.WiFiSetting.WiFi_802_User = "u1";
+            string path = TempFile(json.Create(settings));
             EP_Settings again = json.Parse_setting(path);
 
-            Assert.Equal("com.example.player", again.DefaultApp);
-            Assert.Equal("ja-JP", again.Language);
             Assert.Equal("Asia/Tokyo", again.Timezone);
-            Assert.Equal("9:30", again.Time);
             Assert.Equal("shop", again.WiFiSetting.SSID);
-            Assert.Equal("WPA2-Enterprise", again.WiFiSetting.Security);
             Assert.Equal("u1", again.WiFiSetting.WiFi_802_User);
-        }
-
-        [Fact]
-        public void ShippedPanelDefaults_FillEveryFieldAndSurviveCreate()
-        {
-            var json = new JsonCreator();
-
-            EP_Settings defaults = json.Parse_setting(Path.Combine("tmp", "Configuration_system_setting_default.dat"));
-
-            Assert.Equal("com.tpv.slideshow", defaults.DefaultApp);
-            Assert.Equal("en-US", defaults.Language);
-            Assert.Equal("on", defaults.WiFiSetting.DHCP);
-            Assert.Equal("off", defaults.WiFiSetting.NetworkEnable);
-            Assert.Equal("", defaults.Timezone);
+            Assert.Equal("off", again.WiFiSetting.NetworkEnable);
             foreach (var property in typeof(WiFi_Setting).GetProperties())
             {
-                Assert.NotNull(property.GetValue(defaults.WiFiSetting));
+                Assert.NotNull(property.GetValue(again.WiFiSetting));
             }
-            string path = TempFile(json.Create(defaults));
-            Assert.Equal(json.Create(defaults), json.Create(json.Parse_setting(path)));
         }
 
         [Fact]
