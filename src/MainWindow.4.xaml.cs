@@ -183,7 +183,7 @@ namespace epSettingApp
                             // another value, and Windows' own PDF renderer is used.
                             if (PdfManager.convAutoPriorityForPDF(fileName, 1) == (int)ConvPriority.BetterImgF)
                             {
-                                PDF_Load(fileName);
+                                await PDF_Load(fileName);
                             }
                             else
                             {
@@ -364,6 +364,8 @@ namespace epSettingApp
                 // The interval is kept in seconds; 5400 shows 1 hour and 30 minutes.
                 EP_SSsetting_intervalh.SelectedIndex = ep_SSset.interval / 3600;
                 EP_SSsetting_interval.SelectedIndex = ep_SSset.interval % 3600 / 60;
+                // The hours list enables the minutes, so the switch's state is applied again.
+                EPsetting_autoslide_checked(this, null);
 
                 // BtnSave2_Click's mapping read backwards: 0 to 0, 270 to 1, 90 to 2, 180 to 3.
                 switch (ep_SSset.rotation)
@@ -465,6 +467,7 @@ namespace epSettingApp
                                 {
                                     if (GetSSsettingData_fromFile(EP_SSsetting_filepath))
                                     {
+                                        EP_SSsetting_path.Foreground = new SolidColorBrush(Colors.Black);
                                         MsgDialog2 msgbox = new MsgDialog2();
                                         msgbox.Owner = this;
                                         msgbox.msgDialog2.Content = Resources["str_load_settingCompleted"];
@@ -1582,7 +1585,7 @@ namespace epSettingApp
             }
         }
 
-        async void PDF_Load(string pdfName)
+        async Task PDF_Load(string pdfName)
         {
             await ReadPDFtoImage2(pdfName);
 
