@@ -84,6 +84,7 @@ namespace epSettingApp
                 {
                     EPsetting_prein_software.Visibility = Visibility.Visible;
                     EPsetting_DefaultApp.SelectedIndex = 3;
+                    added_app = ep_set.DefaultApp;
                 }
                 else
                 {
