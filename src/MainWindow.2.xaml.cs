@@ -560,6 +560,7 @@ namespace epSettingApp
                                 MsgDialog2 msgbox = new MsgDialog2();
                                 msgbox.Owner = this;
                                 msgbox.msgDialog2.Content = "Fail (-1) - Configuration System setting";
+                                msgbox.ShowDialog();
                                 Log("Fail (-1) - Confiuration_System_setting");
                             }
                             else if (stri.Contains("-2"))
@@ -610,6 +611,7 @@ namespace epSettingApp
                                 MsgDialog2 msgbox = new MsgDialog2();
                                 msgbox.Owner = this;
                                 msgbox.msgDialog2.Content = "Fail (-1) - Configuration e-Signage setting";
+                                msgbox.ShowDialog();
                                 Log("Fail (-1) - Confiuration_e-Signage_setting");
                             }
                             else if (stri.Contains("-2"))
