@@ -1692,14 +1692,14 @@ namespace epSettingApp
 
                 else
                 {
-                    // Portrait height is 4 * 57 = 228 for aspect 0, or 4 * 70 = 280 otherwise.
+                    // Portrait height is 4 * 57 = 228 for aspect 0, or 4 * 76 = 304 otherwise.
                     if (EP_SSsetting_aspect.SelectedIndex == 0)
                     {
                         prev_image_p.Height = 4 * 57;
                     }
                     else
                     {
-                        prev_image_p.Height = 4 * 70;
+                        prev_image_p.Height = 4 * 76;
                     }
 
                     prev_image_p.Stretch = Stretch.Fill;

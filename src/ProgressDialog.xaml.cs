@@ -9,6 +9,14 @@ namespace epSettingApp
         public int selected_device { get; set; }
         private void BtnCancel_Click(object sender, RoutedEventArgs e)
         {
+            // MainWindow's pdlg is shown modeless and reused: hide it as MainWindow does.
+            // DialogResult is allowed only on a window opened with ShowDialog.
+            if (!System.Windows.Interop.ComponentDispatcher.IsThreadModal)
+            {
+                Visibility = Visibility.Collapsed;
+                return;
+            }
+
             DialogResult = false; // No（キャンセル）の結果
 
             // ダイアログを閉じる
