@@ -66,10 +66,10 @@ namespace epSettingApp
             changeDialog.Owner = this;
             var result = changeDialog.ShowDialog();
 
-            // This dialog closes without setting DialogResult, so its own ShowDialog returns false
-            // even though the key change succeeded.
+            // The child's success is passed on, so the caller goes on with the new key.
             if (result == true)
             {
+                DialogResult = true;
                 Close();
             }
         }

@@ -116,8 +116,10 @@ namespace epSettingApp
             using (p)
             {
                 p.Start();
+                // Both streams are read at once, so a full error pipe can't stop the tool.
+                var stderr_read = p.StandardError.ReadToEndAsync();
                 string stdout_str = p.StandardOutput.ReadToEnd();
-                string stderr_str = p.StandardError.ReadToEnd();
+                string stderr_str = stderr_read.Result;
 
                 p.WaitForExit();
                 result = (p.ExitCode == 0);
@@ -154,8 +156,9 @@ namespace epSettingApp
             using (var p = new Process { StartInfo = startInfo })
             {
                 p.Start();
+                var err_read = p.StandardError.ReadToEndAsync();
                 var output = p.StandardOutput.ReadToEnd();
-                var err_output = p.StandardError.ReadToEnd();
+                var err_output = err_read.Result;
                 p.WaitForExit();
 
                 // Takes the first "Pages:" number in the info output; no match yields 0.

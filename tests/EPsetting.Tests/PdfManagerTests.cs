@@ -1,7 +1,9 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading.Tasks;
 using epSettingApp;
 using Xunit;
 
@@ -65,6 +67,22 @@ namespace EPsetting.Tests
 
             Assert.Equal(new[] { "convert1.png", "convert2.png" }, pngs.Select(Path.GetFileName).OrderBy(f => f));
             Assert.All(pngs, png => Assert.Equal(0x89, File.ReadAllBytes(png)[0]));
+        }
+
+        [Fact]
+        public void DamagedPdf_WithManyWarnings_IsStillCountedAndConverted()
+        {
+            // No xref, and its 20 pages are missing: mutool writes far more warnings than a pipe holds.
+            string kids = string.Join(" ", Enumerable.Range(100, 20).Select(i => i + " 0 R"));
+            string pdf = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".pdf");
+            File.WriteAllText(pdf, "%PDF-1.4\n1 0 obj\n<< /Type /Catalog /Pages 2 0 R >>\nendobj\n2 0 obj\n<< /Type /Pages /Kids [" + kids + "] /Count 20 >>\nendobj\ntrailer\n<< /Root 1 0 R >>\n%%EOF\n");
+
+            var count = Task.Run(() => PdfManager.GetPdfPageNum(pdf));
+            Assert.True(count.Wait(TimeSpan.FromSeconds(30)));
+            Assert.Equal(20, count.Result);
+            var pngs = Task.Run(() => PdfManager.ReadPDFtoImage(pdf));
+            Assert.True(pngs.Wait(TimeSpan.FromSeconds(30)));
+            Assert.Equal(20, pngs.Result.Count);
         }
 
         [Fact]
