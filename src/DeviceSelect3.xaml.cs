@@ -114,7 +114,10 @@ namespace epSettingApp
                 System.Threading.Tasks.Parallel.ForEach(devices, device =>
                 {
                     device.Connect();
-                    epDevice = device.FriendlyName;
+                    if (device.FriendlyName.Length > 0)
+                    {
+                        epDevice = device.FriendlyName;
+                    }
                     device.Disconnect();
                 });
             }

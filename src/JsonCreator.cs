@@ -18,7 +18,7 @@ namespace epSettingApp
         {
             try
             {
-                if (!Directory.Exists(Path.GetDirectoryName(outputPath)))
+                if (Path.GetDirectoryName(outputPath) != "" && !Directory.Exists(Path.GetDirectoryName(outputPath)))
                     Directory.CreateDirectory(Path.GetDirectoryName(outputPath));
 
                 // With backupchk, the current file is kept as bk_<name> in the same folder, for

@@ -182,9 +182,7 @@ namespace epSettingApp
 
                 try
                 {
-                    // This relative path resolves against the current working directory, not the
-                    // executable's folder used for Command.dat.
-                    using (StreamReader tim2 = new StreamReader(@".\tmp\Timezone.csv", Encoding.UTF8))
+                    using (StreamReader tim2 = new StreamReader(tmpDir0 + "Timezone.csv", Encoding.UTF8))
                     {
                         while (!tim2.EndOfStream)
                         {
@@ -743,6 +741,7 @@ namespace epSettingApp
                     MsgDialog2 msgbox = new MsgDialog2();
                     msgbox.Owner = this;
                     msgbox.msgDialog2.Content = "Cannot read Command Result (Timeout)";
+                    msgbox.ShowDialog();
                 }
                 timercount++;
             }
@@ -822,6 +821,7 @@ namespace epSettingApp
                     MsgDialog2 msgbox = new MsgDialog2();
                     msgbox.Owner = this;
                     msgbox.msgDialog2.Content = "Cannot read Command Result (Timeout)";
+                    msgbox.ShowDialog();
                 }
                 timercount++;
             }

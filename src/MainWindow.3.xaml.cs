@@ -184,10 +184,9 @@ namespace epSettingApp
 
                 try
                 {
-                    // The relative path depends on the current directory. A missing file or a row
-                    // with fewer than four columns drops to the catch and selects the first
-                    // timezone, even after a match.
-                    using (System.IO.StreamReader reader = new System.IO.StreamReader(".\\tmp\\Timezone.csv", Encoding.UTF8))
+                    // A missing file or a row with fewer than four columns drops to the catch and
+                    // selects the first timezone, even after a match.
+                    using (System.IO.StreamReader reader = new System.IO.StreamReader(tmpDir0 + "Timezone.csv", Encoding.UTF8))
                     {
                         while (!reader.EndOfStream)
                         {
@@ -485,7 +484,7 @@ namespace epSettingApp
 
                 try
                 {
-                    using (System.IO.StreamReader reader = new System.IO.StreamReader(".\\tmp\\Timezone.csv", Encoding.UTF8))
+                    using (System.IO.StreamReader reader = new System.IO.StreamReader(tmpDir0 + "Timezone.csv", Encoding.UTF8))
                     {
                         while (!reader.EndOfStream)
                         {

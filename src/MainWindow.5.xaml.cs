@@ -182,10 +182,9 @@ namespace epSettingApp
 
                     int tz_count = 0;
                     bool id_matched = false;
-                    // This path is relative to the current working directory, not to the
-                    // executable's folder like the INI file. Each row needs at least four
-                    // comma-separated columns, or the indexing throws into the fallback below.
-                    using (StreamReader sr = new StreamReader(@".\tmp\Timezone.csv", System.Text.Encoding.UTF8))
+                    // Each row needs at least four comma-separated columns, or the indexing
+                    // throws into the fallback below.
+                    using (StreamReader sr = new StreamReader(tmpDir0 + "Timezone.csv", System.Text.Encoding.UTF8))
                     {
                         while (sr.EndOfStream == false)
                         {
@@ -653,7 +652,9 @@ namespace epSettingApp
             BtnTreeItem9.Background = BtnTreeItem_normalBackground;
             BtnTreeItem10.Background = BtnTreeItem_normalBackground;
             BtnTreeItem11.Background = BtnTreeItem_normalBackground;
+            BtnTreeItemApp.Background = BtnTreeItem_normalBackground;
             BtnTreeItemApp1.Background = BtnTreeItem_normalBackground;
+            BtnTreeItemApp2.Background = BtnTreeItem_normalBackground;
             BtnTreeItemCustom.Visibility = Visibility.Collapsed;
         }
 
@@ -671,7 +672,9 @@ namespace epSettingApp
             BtnTreeItem9.Background = BtnTreeItem_normalBackground;
             BtnTreeItem10.Background = BtnTreeItem_normalBackground;
             BtnTreeItem11.Background = BtnTreeItem_normalBackground;
+            BtnTreeItemApp.Background = BtnTreeItem_normalBackground;
             BtnTreeItemApp1.Background = BtnTreeItem_normalBackground;
+            BtnTreeItemApp2.Background = BtnTreeItem_normalBackground;
             BtnTreeItemCustom.Visibility = Visibility.Collapsed;
 
             // The first click expands the group and opens page 3. That page's handler moves both
@@ -717,7 +720,9 @@ namespace epSettingApp
             BtnTreeItem9.Background = BtnTreeItem_normalBackground;
             BtnTreeItem10.Background = BtnTreeItem_normalBackground;
             BtnTreeItem11.Background = BtnTreeItem_normalBackground;
+            BtnTreeItemApp.Background = BtnTreeItem_normalBackground;
             BtnTreeItemApp1.Background = BtnTreeItem_normalBackground;
+            BtnTreeItemApp2.Background = BtnTreeItem_normalBackground;
             BtnTreeItemCustom.Visibility = Visibility.Collapsed;
 
             MenuItem1.Visibility = Visibility.Collapsed;
@@ -753,7 +758,9 @@ namespace epSettingApp
             BtnTreeItem9.Background = BtnTreeItem_normalBackground;
             BtnTreeItem10.Background = BtnTreeItem_normalBackground;
             BtnTreeItem11.Background = BtnTreeItem_normalBackground;
+            BtnTreeItemApp.Background = BtnTreeItem_normalBackground;
             BtnTreeItemApp1.Background = BtnTreeItem_normalBackground;
+            BtnTreeItemApp2.Background = BtnTreeItem_normalBackground;
             BtnTreeItemCustom.Visibility = Visibility.Collapsed;
 
             MenuItem1.Visibility = Visibility.Collapsed;
@@ -786,7 +793,9 @@ namespace epSettingApp
             BtnTreeItem9.Background = BtnTreeItem_normalBackground;
             BtnTreeItem10.Background = BtnTreeItem_normalBackground;
             BtnTreeItem11.Background = BtnTreeItem_normalBackground;
+            BtnTreeItemApp.Background = BtnTreeItem_normalBackground;
             BtnTreeItemApp1.Background = BtnTreeItem_normalBackground;
+            BtnTreeItemApp2.Background = BtnTreeItem_normalBackground;
             BtnTreeItemCustom.Visibility = Visibility.Collapsed;
 
             MenuItem1.Visibility = Visibility.Collapsed;
@@ -819,7 +828,9 @@ namespace epSettingApp
             BtnTreeItem9.Background = BtnTreeItem_normalBackground;
             BtnTreeItem10.Background = BtnTreeItem_normalBackground;
             BtnTreeItem11.Background = BtnTreeItem_normalBackground;
+            BtnTreeItemApp.Background = BtnTreeItem_normalBackground;
             BtnTreeItemApp1.Background = BtnTreeItem_normalBackground;
+            BtnTreeItemApp2.Background = BtnTreeItem_normalBackground;
             BtnTreeItemCustom.Visibility = Visibility.Collapsed;
 
             MenuItem1.Visibility = Visibility.Collapsed;
@@ -857,7 +868,9 @@ namespace epSettingApp
             BtnTreeItem9.Background = BtnTreeItem_normalBackground;
             BtnTreeItem10.Background = BtnTreeItem_normalBackground;
             BtnTreeItem11.Background = BtnTreeItem_normalBackground;
+            BtnTreeItemApp.Background = BtnTreeItem_normalBackground;
             BtnTreeItemApp1.Background = BtnTreeItem_normalBackground;
+            BtnTreeItemApp2.Background = BtnTreeItem_normalBackground;
             BtnTreeItemCustom.Visibility = Visibility.Collapsed;
 
             // This fills the placeholder only when the box is empty, unlike the unconditional set

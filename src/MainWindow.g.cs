@@ -43,7 +43,9 @@ namespace epSettingApp {
             BtnTreeItem9.Background = BtnTreeItem_normalBackground;
             BtnTreeItem10.Background = BtnTreeItem_normalBackground;
             BtnTreeItem11.Background = BtnTreeItem_normalBackground;
+            BtnTreeItemApp.Background = BtnTreeItem_normalBackground;
             BtnTreeItemApp1.Background = BtnTreeItem_normalBackground;
+            BtnTreeItemApp2.Background = BtnTreeItem_normalBackground;
             BtnTreeItemCustom.Visibility = Visibility.Hidden;
 
             if (treeItem8_status == false) {
@@ -80,7 +82,9 @@ namespace epSettingApp {
             BtnTreeItem9.Background = BtnTreeItem_selectedBackground;
             BtnTreeItem10.Background = BtnTreeItem_normalBackground;
             BtnTreeItem11.Background = BtnTreeItem_normalBackground;
+            BtnTreeItemApp.Background = BtnTreeItem_normalBackground;
             BtnTreeItemApp1.Background = BtnTreeItem_normalBackground;
+            BtnTreeItemApp2.Background = BtnTreeItem_normalBackground;
             BtnTreeItemCustom.Visibility = Visibility.Hidden;
             MenuItem1.Visibility = Visibility.Hidden;
             MenuItem2.Visibility = Visibility.Hidden;
@@ -112,6 +116,8 @@ namespace epSettingApp {
             BtnTreeItem10.Background = BtnTreeItem_selectedBackground;
             BtnTreeItem11.Background = BtnTreeItem_normalBackground;
             BtnTreeItemApp.Background = BtnTreeItem_normalBackground;
+            BtnTreeItemApp1.Background = BtnTreeItem_normalBackground;
+            BtnTreeItemApp2.Background = BtnTreeItem_normalBackground;
             BtnTreeItemCustom.Visibility = Visibility.Hidden;
             MenuItem1.Visibility = Visibility.Hidden;
             MenuItem2.Visibility = Visibility.Hidden;
@@ -142,7 +148,9 @@ namespace epSettingApp {
             BtnTreeItem9.Background = BtnTreeItem_normalBackground;
             BtnTreeItem10.Background = BtnTreeItem_normalBackground;
             BtnTreeItem11.Background = BtnTreeItem_selectedBackground;
+            BtnTreeItemApp.Background = BtnTreeItem_normalBackground;
             BtnTreeItemApp1.Background = BtnTreeItem_normalBackground;
+            BtnTreeItemApp2.Background = BtnTreeItem_normalBackground;
             BtnTreeItemCustom.Visibility = Visibility.Hidden;
             MenuItem1.Visibility = Visibility.Hidden;
             MenuItem2.Visibility = Visibility.Hidden;
@@ -175,7 +183,9 @@ namespace epSettingApp {
             BtnTreeItem9.Background = BtnTreeItem_normalBackground;
             BtnTreeItem10.Background = BtnTreeItem_normalBackground;
             BtnTreeItem11.Background = BtnTreeItem_normalBackground;
-            BtnTreeItemApp1.Background = BtnTreeItem_selectedBackground;
+            BtnTreeItemApp.Background = BtnTreeItem_selectedBackground;
+            BtnTreeItemApp1.Background = BtnTreeItem_normalBackground;
+            BtnTreeItemApp2.Background = BtnTreeItem_normalBackground;
             BtnTreeItemCustom.Visibility = Visibility.Hidden;
 
             if (treeItemApp_status == false) {
@@ -295,6 +305,7 @@ namespace epSettingApp {
             BtnTreeItem9.Background = BtnTreeItem_normalBackground;
             BtnTreeItem10.Background = BtnTreeItem_normalBackground;
             BtnTreeItem11.Background = BtnTreeItem_normalBackground;
+            BtnTreeItemApp.Background = BtnTreeItem_normalBackground;
             BtnTreeItemApp1.Background = BtnTreeItem_normalBackground;
             BtnTreeItemApp2.Background = BtnTreeItem_normalBackground;
             BtnTreeItemCustom.Background = BtnTreeItem_normalBackground;
@@ -388,7 +399,7 @@ namespace epSettingApp {
 
         public static void Encrypt(Stream ifs, Stream ofs, string password) {
             byte[] key = GenerateByteKey(password);
-            var des = new System.Security.Cryptography.AesCryptoServiceProvider() {
+            using var des = new System.Security.Cryptography.AesCryptoServiceProvider() {
                 BlockSize = 128,
                 KeySize = 128,
                 Mode = System.Security.Cryptography.CipherMode.CBC,
@@ -412,7 +423,7 @@ namespace epSettingApp {
 
         public static void Decrypt(Stream ifs, Stream ofs, string password) {
             byte[] key = GenerateByteKey(password);
-            var des = new System.Security.Cryptography.AesCryptoServiceProvider() {
+            using var des = new System.Security.Cryptography.AesCryptoServiceProvider() {
                 BlockSize = 128,
                 KeySize = 128,
                 Mode = System.Security.Cryptography.CipherMode.CBC,
@@ -627,6 +638,7 @@ namespace epSettingApp {
                 }
             }
             catch {
+                Log("Send_Command : error");
                 return false;
             }
             return false;
