@@ -265,6 +265,7 @@ namespace epSettingApp
                 EPsetting_DHCP.IsEnabled = true;
                 EPsetting_NetworkTime.IsEnabled = true;
                 EPsetting_WiFiPW_check.IsEnabled = true;
+                EPsetting_WiFi_802_Enable.IsEnabled = true;
 
                 // When the network is turned back on, the address fields are re-enabled only with
                 // DHCP off.
@@ -465,7 +466,7 @@ namespace epSettingApp
                 }
                 var ci = new CultureInfo("ja-JP");
                 // SelectedDate.Value throws when no date is chosen. The outer catch then ends the
-                // save silently.
+                // save with the failure message.
                 var date = EPsetting_Date.SelectedDate.Value;
                 // The "/" in the format is the culture's date separator, taken from ja-JP.
                 var datetext = date.ToString("yyyy/MMM/d", ci);
@@ -608,14 +609,16 @@ namespace epSettingApp
                                             if (EP_setting_upload(@"ConfigurationService\Operation", @"Configuration_system_setting.zip"))
                                             {
                                                 // Password.dat in tmpDir2 marks a pending password
-                                                // change. Password.zip is uploaded and the marker
-                                                // deleted so it is sent only once, and only on the
-                                                // encrypted path.
+                                                // change. Password.zip is uploaded and, once that
+                                                // succeeds, the marker deleted so it is sent only
+                                                // once, and only on the encrypted path.
                                                 if (File.Exists(tmpDir2 + "Password.dat"))
                                                 {
                                                     EP_setting_delete(@"ConfigurationService\Operation", @"Result_Password.txt");
-                                                    EP_setting_upload(@"ConfigurationService\Operation", @"Password.zip");
-                                                    File.Delete(tmpDir2 + "Password.dat");
+                                                    if (EP_setting_upload(@"ConfigurationService\Operation", @"Password.zip"))
+                                                    {
+                                                        File.Delete(tmpDir2 + "Password.dat");
+                                                    }
 
                                                     // Removing before adding keeps exactly one handler
                                                     // attached however often this button is used.
@@ -637,7 +640,7 @@ namespace epSettingApp
                                                 timercount = 0;
                                                 timer2.Start();
 
-                                                var msgResult = new MsgDialog2() { Owner = this, msgDialog2 = { Content = this.Resources["str_EPsettingSaved"] } };
+                                                var msgResult = new MsgDialog2() { Owner = this, msgDialog2 = { Content = this.Resources["str_EPsettingSaved"] } }.ShowDialog();
                                             }
                                         }
                                     }
@@ -659,7 +662,7 @@ namespace epSettingApp
                                             timercount = 0;
                                             timer2.Start();
 
-                                            var msgResult = new MsgDialog2() { Owner = this, msgDialog2 = { Content = this.Resources["str_EPsettingSaved"] } };
+                                            var msgResult = new MsgDialog2() { Owner = this, msgDialog2 = { Content = this.Resources["str_EPsettingSaved"] } }.ShowDialog();
                                         }
                                     }
                                 }
@@ -715,7 +718,10 @@ namespace epSettingApp
                     }
                 }
             }
-            catch { }
+            catch
+            {
+                new MsgDialog2() { Owner = this, msgDialog2 = { Content = this.Resources["str_Exception_error"] } }.ShowDialog();
+            }
         }
         private void SetLanguage(string cultureCode)
         {
@@ -864,7 +870,7 @@ namespace epSettingApp
                 foreach (var drive in drives)
                 {
                     // Only the first removable drive is used, and readiness is not checked here.
-                    // Any exception is swallowed without a message.
+                    // Any exception shows the failure message.
                     if (drive.DriveType == DriveType.Removable)
                     {
                         var dirpath = drive.RootDirectory.FullName + @"\" + foldername;
@@ -915,7 +921,10 @@ namespace epSettingApp
                     }
                 }
             }
-            catch { }
+            catch
+            {
+                new MsgDialog2() { Owner = this, msgDialog2 = { Content = this.Resources["str_savetoUSB_Failed"] } }.ShowDialog();
+            }
         }
 
         private void EPsetting_WiFiSecurity_changed(object sender, SelectionChangedEventArgs e)

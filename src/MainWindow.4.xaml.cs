@@ -796,8 +796,8 @@ namespace epSettingApp
                 ep_SSset.autoSlide = EP_SSsetting_autoSlide.IsOn;
 
                 // Rotation is taken from the number shown in the combo text, not from the index
-                // mapping used in BtnSave2_Click. Non-numeric text throws, and the catch drops the
-                // save without a message.
+                // mapping used in BtnSave2_Click. Non-numeric text throws, and the catch shows the
+                // save-failed message.
                 ep_SSset.rotation = int.Parse(EP_SSsetting_rotation.Text);
 
                 ep_SSset.imageList.Clear();
@@ -812,11 +812,17 @@ namespace epSettingApp
 
                 ep_SSset.imageCount = ep_SSset.imageList.Count;
 
+                JsonCreator json = new JsonCreator();
+                json.Output(json.Create(ep_SSset), tmpDir + @"config.json", false);
+
                 EP_SSsetting_saveToUSB(false);
             }
             catch
             {
-
+                MsgDialog2 msg = new MsgDialog2();
+                msg.Owner = this;
+                msg.msgDialog2.Content = Resources["str_SaveFailed"];
+                msg.ShowDialog();
             }
         }
 
@@ -850,12 +856,17 @@ namespace epSettingApp
                 // directory.
                 json.Output(encodedData, @".\tmp\Slideshow\config.json", false);
 
-                // With an empty filename, the upload sends every file except config.json.
+                // With an empty filename, the upload sends every file except config.json, which
+                // follows on its own.
                 EP_SSsetting_upload("Slideshow", "");
+                EP_SSsetting_upload("Slideshow", "config.json");
             }
             catch
             {
-
+                MsgDialog2 msg = new MsgDialog2();
+                msg.Owner = this;
+                msg.msgDialog2.Content = Resources["str_SaveFailed"];
+                msg.ShowDialog();
             }
         }
 
@@ -1077,7 +1088,10 @@ namespace epSettingApp
             }
             catch
             {
-
+                MsgDialog2 msg = new MsgDialog2();
+                msg.Owner = this;
+                msg.msgDialog2.Content = Resources["str_savetoUSB_Failed"];
+                msg.ShowDialog();
             }
         }
 
@@ -1119,7 +1133,7 @@ namespace epSettingApp
                     }
                     catch
                     {
-
+                        device.Disconnect();
                     }
                 }
             }
@@ -1179,7 +1193,7 @@ namespace epSettingApp
                     }
                     catch
                     {
-
+                        device.Disconnect();
                     }
                 }
             }
@@ -1282,6 +1296,7 @@ namespace epSettingApp
                     }
                     catch
                     {
+                        device.Disconnect();
                         Log("EP_setting_download(" + filename + ") : error");
                     }
                 }
@@ -1327,6 +1342,7 @@ namespace epSettingApp
                     }
                     catch
                     {
+                        device.Disconnect();
                         Log("EP_setting_delete(" + filename + ") : error");
                     }
                 }
@@ -1423,7 +1439,7 @@ namespace epSettingApp
 
                                             if (portableDeviceObject1.Name == filename && filename == "config.json")
                                             {
-                                                ConfigJson_fileid = portableDeviceObject.Id;
+                                                ConfigJson_fileid = portableDeviceObject1.Id;
                                                 EP_SSsetting_filepath = ssdir + portableDeviceObject1.Name;
                                                 Completed = true;
                                             }

@@ -102,9 +102,9 @@ namespace epSettingApp
                     WriteValueString("SETTINGS", "UseEncrypt", "0", inifile);
                     WriteValueString("SETTINGS", "StartupStatus", "1", inifile);
                 }
-                // The value must parse as an integer. Otherwise the outer catch skips everything
-                // after this line, InitializeComponent included.
-                tool_language = int.Parse(GetValueString("SETTINGS", "Language", inifile));
+                // A value that is not an integer, such as the empty one of a missing file, leaves
+                // 0, the default: the tool follows the system language.
+                int.TryParse(GetValueString("SETTINGS", "Language", inifile), out tool_language);
 
                 // Named controls exist only after this call, so every control access below must
                 // follow it. The language value is read before it.

@@ -66,7 +66,7 @@ namespace epSettingApp
                     }
                     
 
-                    ESsetting_ContentStorage.SelectedIndex = 0;
+                    ESsetting_ContentStorage.SelectedIndex = ep_ESset.panelinfo_9[0].save_dir == "1" ? 1 : 0;
                     if(ep_ESset.settingterminal_9[0].setterminal_auto_start == "1")
                     {
                         ESsetting_launch.IsOn = true;
@@ -292,8 +292,10 @@ namespace epSettingApp
                                             if (File.Exists(tmpDir2 + "Password.dat") == true)
                                             {
                                                 EP_setting_delete("ConfigurationService\\Operation", "Result_Password.txt");
-                                                EP_setting_upload("ConfigurationService\\Operation", "Password.zip");
-                                                File.Delete(tmpDir2 + "Password.dat");
+                                                if (EP_setting_upload("ConfigurationService\\Operation", "Password.zip"))
+                                                {
+                                                    File.Delete(tmpDir2 + "Password.dat");
+                                                }
                                                 timer3.Tick -= Timer_Tick_result3;
                                                 timer3.Tick += Timer_Tick_result3;
                                                 timer3.Interval = new TimeSpan(0, 0, 2);
@@ -313,6 +315,7 @@ namespace epSettingApp
                                             var savedDlg = new MsgDialog2();
                                             savedDlg.Owner = this;
                                             savedDlg.msgDialog2.Content = Resources["str_ESsettingSaved"];
+                                            savedDlg.ShowDialog();
                                         }
                                     }
                                 }
@@ -337,6 +340,7 @@ namespace epSettingApp
                                         var savedDlg = new MsgDialog2();
                                         savedDlg.Owner = this;
                                         savedDlg.msgDialog2.Content = Resources["str_ESsettingSaved"];
+                                        savedDlg.ShowDialog();
                                     }
                                 }
                             }
@@ -400,7 +404,7 @@ namespace epSettingApp
             }
             catch
             {
-
+                new MsgDialog2 { Owner = this, msgDialog2 = { Content = Resources["str_Exception_error"] } }.ShowDialog();
             }
         }
 
@@ -753,6 +757,7 @@ namespace epSettingApp
             }
             catch
             {
+                new MsgDialog2 { Owner = this, msgDialog2 = { Content = Resources["str_savetoUSB_Failed"] } }.ShowDialog();
             }
         }
 
