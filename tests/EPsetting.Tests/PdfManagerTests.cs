@@ -70,19 +70,16 @@ namespace EPsetting.Tests
         }
 
         [Fact]
-        public void DamagedPdf_WithManyWarnings_IsStillCountedAndConverted()
+        public async Task DamagedPdf_WithManyWarnings_IsStillCountedAndConverted()
         {
             // No xref, and its 20 pages are missing: mutool writes far more warnings than a pipe holds.
             string kids = string.Join(" ", Enumerable.Range(100, 20).Select(i => i + " 0 R"));
             string pdf = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".pdf");
             File.WriteAllText(pdf, "%PDF-1.4\n1 0 obj\n<< /Type /Catalog /Pages 2 0 R >>\nendobj\n2 0 obj\n<< /Type /Pages /Kids [" + kids + "] /Count 20 >>\nendobj\ntrailer\n<< /Root 1 0 R >>\n%%EOF\n");
 
-            var count = Task.Run(() => PdfManager.GetPdfPageNum(pdf));
-            Assert.True(count.Wait(TimeSpan.FromSeconds(30)));
-            Assert.Equal(20, count.Result);
-            var pngs = Task.Run(() => PdfManager.ReadPDFtoImage(pdf));
-            Assert.True(pngs.Wait(TimeSpan.FromSeconds(30)));
-            Assert.Equal(20, pngs.Result.Count);
+            Assert.Equal(20, await Task.Run(() => PdfManager.GetPdfPageNum(pdf)).WaitAsync(TimeSpan.FromSeconds(30)));
+            List<string> pngs = await Task.Run(() => PdfManager.ReadPDFtoImage(pdf)).WaitAsync(TimeSpan.FromSeconds(30));
+            Assert.Equal(20, pngs.Count);
         }
 
         [Fact]
