@@ -1268,44 +1268,7 @@ namespace epSettingApp
         /// </summary>
         private bool EP_setting_download(string foldername, string filename)
         {
-            bool Completed = false;
-            try
-            {
-                var pd_collection = new PortableDeviceCollection();
-                pd_collection.Refresh();
-
-                foreach (PortableDevice device in pd_collection)
-                {
-                    try
-                    {
-                        device.Connect();
-
-                        if (device.FriendlyName.Contains("EP-"))
-                        {
-                            foreach (var portableDeviceObject in device.GetContents().Files)
-                            {
-                                if (portableDeviceObject is PortableDeviceFolder && DisplayFolderContents_Operation(device, (PortableDeviceFolder)portableDeviceObject, foldername, filename, "download"))
-                                {
-                                    Completed = true;
-                                    Log("EP_setting_download(" + filename + ") : success");
-                                    break;
-                                }
-                            }
-                        }
-                        device.Disconnect();
-                    }
-                    catch
-                    {
-                        device.Disconnect();
-                        Log("EP_setting_download(" + filename + ") : error");
-                    }
-                }
-            }
-            catch
-            {
-                Log("EP_setting_download(" + filename + ") : error");
-            }
-            return Completed;
+            return EP_setting_operation(foldername, filename, "download");
         }
 
         /// <summary>
@@ -1313,6 +1276,15 @@ namespace epSettingApp
         /// if it held no such file.
         /// </summary>
         private bool EP_setting_delete(string foldername, string filename)
+        {
+            return EP_setting_operation(foldername, filename, "delete");
+        }
+
+        /// <summary>
+        /// Walks every "EP-" device for foldername and runs flag ("download" or "delete") on
+        /// filename there through DisplayFolderContents_Operation.
+        /// </summary>
+        private bool EP_setting_operation(string foldername, string filename, string flag)
         {
             bool Completed = false;
             try
@@ -1330,10 +1302,10 @@ namespace epSettingApp
                         {
                             foreach (var portableDeviceObject in device.GetContents().Files)
                             {
-                                if (portableDeviceObject is PortableDeviceFolder && DisplayFolderContents_Operation(device, (PortableDeviceFolder)portableDeviceObject, foldername, filename, "delete"))
+                                if (portableDeviceObject is PortableDeviceFolder && DisplayFolderContents_Operation(device, (PortableDeviceFolder)portableDeviceObject, foldername, filename, flag))
                                 {
                                     Completed = true;
-                                    Log("EP_setting_delete(" + filename + ") : success");
+                                    Log("EP_setting_" + flag + "(" + filename + ") : success");
                                     break;
                                 }
                             }
@@ -1343,13 +1315,13 @@ namespace epSettingApp
                     catch
                     {
                         device.Disconnect();
-                        Log("EP_setting_delete(" + filename + ") : error");
+                        Log("EP_setting_" + flag + "(" + filename + ") : error");
                     }
                 }
             }
             catch
             {
-                Log("EP_setting_delete(" + filename + ") : error");
+                Log("EP_setting_" + flag + "(" + filename + ") : error");
             }
             return Completed;
         }
