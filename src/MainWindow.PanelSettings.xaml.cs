@@ -548,7 +548,7 @@ namespace epSettingApp
                 var jsontext = js.Create(ep_set);
 
                 var DeviceSelect = new DeviceSelect() { Owner = this };
-                DeviceSelect.selected_device = 0;
+                DeviceSelect.selected_device = (int)device_type.USB;
                 var dialogResult = DeviceSelect.ShowDialog();
 
                 if (dialogResult == true)
@@ -562,7 +562,7 @@ namespace epSettingApp
                     }
                     switch (DeviceSelect.selected_device)
                     {
-                        case 0:     //USB
+                        case (int)device_type.USB:
                             if (DeviceSelect.CheckUSBdevice() != "")
                             {
                                 if (encrypt_status == 1)
@@ -586,7 +586,7 @@ namespace epSettingApp
                                 new MsgDialog2() { Owner = this, msgDialog2 = { Content = this.Resources["str_noUSB"] } }.ShowDialog();
                             }
                             break;
-                        case 1:     //EP
+                        case (int)device_type.epDevice:
                             // A device counts as connected only when its name contains "EP-".
                             if (DeviceSelect.CheckEPdevice().Contains("EP-"))
                             {
@@ -672,7 +672,7 @@ namespace epSettingApp
                                 new MsgDialog2() { Owner = this, msgDialog2 = { Content = this.Resources["str_connectError"] } }.ShowDialog();
                             }
                             break;
-                        case 2: //Save to HDD
+                        case (int)device_type.folder:
                             SaveFileDialog afd = new SaveFileDialog();
                             afd.FileName = "Configuration_system_setting.dat";
                             afd.Filter = "ePoster Setting file (Configuration_system_setting.dat)|Configuration_system_setting.dat";

@@ -444,7 +444,7 @@ namespace epSettingApp
                     Log("EP_SSsetting_get : " + dev_window.selected_device);
                     switch (dev_window.selected_device)
                     {
-                        case 0:
+                        case (int)device_type.USB:
                             if (DeviceSelect.CheckUSBdevice() == "")
                             {
                                 MsgDialog2 msgbox = new MsgDialog2();
@@ -458,7 +458,7 @@ namespace epSettingApp
                                 EP_SSsetting_loadFromUSB("Slideshow", "config.json");
                             }
                             break;
-                        case 1:
+                        case (int)device_type.epDevice:
                             if (DeviceSelect.CheckEPdevice().Contains("EP-"))
                             {
                                 EP_SSsetting_clear();
@@ -490,7 +490,7 @@ namespace epSettingApp
                                 msgbox.ShowDialog();
                             }
                             break;
-                        case 2:
+                        case (int)device_type.folder:
                             // Cleared so a key from an earlier load does not carry over to this
                             // file.
                             encryptKey = "";
@@ -620,7 +620,7 @@ namespace epSettingApp
                 deviceSelect.Owner = this;
                 // Device choices are 0 for the USB stick, 1 for the display and 2 for a folder.
                 // The dialog starts on 0.
-                deviceSelect.selected_device = 0;
+                deviceSelect.selected_device = (int)device_type.USB;
 
                 if (deviceSelect.ShowDialog() == true)
                 {
@@ -636,7 +636,7 @@ namespace epSettingApp
 
                     switch (deviceSelect.selected_device)
                     {
-                        case 0:
+                        case (int)device_type.USB:
                             if (DeviceSelect.CheckUSBdevice() != "")
                             {
                                 if (encoding == 1)
@@ -662,7 +662,7 @@ namespace epSettingApp
                                 msg.ShowDialog();
                             }
                             break;
-                        case 1:
+                        case (int)device_type.epDevice:
                             // A display counts as connected only if its reported name contains
                             // "EP-".
                             if (DeviceSelect.CheckEPdevice().Contains("EP-"))
@@ -711,7 +711,7 @@ namespace epSettingApp
                                 msg.ShowDialog();
                             }
                             break;
-                        case 2:
+                        case (int)device_type.folder:
                             Microsoft.Win32.SaveFileDialog dialog = new Microsoft.Win32.SaveFileDialog();
                             dialog.FileName = "config.json";
                             dialog.Filter = "Slideshow settings file (config.json)|config.json";

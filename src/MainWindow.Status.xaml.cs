@@ -270,7 +270,7 @@ namespace epSettingApp
                     Log("EPSettings_get : " + dev_window.selected_device);
                     switch (dev_window.selected_device)
                     {
-                        case 0:
+                        case (int)device_type.USB:
                             if (DeviceSelect.CheckUSBdevice() == "")
                             {
                                 MsgDialog2 msgbox = new MsgDialog2();
@@ -283,10 +283,10 @@ namespace epSettingApp
                                 EP_setting_loadFromUSB();
                             }
                             break;
-                        case 1:
+                        case (int)device_type.epDevice:
                             EPSettings_get("ep");
                             break;
-                        case 2:
+                        case (int)device_type.folder:
                             EPsettings_load();
                             break;
                         default:

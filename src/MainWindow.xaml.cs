@@ -232,7 +232,7 @@ namespace epSettingApp
 
                 var dlg2 = new DeviceSelect();
                 dlg2.Owner = this;
-                dlg2.selected_device = 0;
+                dlg2.selected_device = (int)device_type.USB;
                 if(dlg2.ShowDialog() == true)
                 {
                     int encFlag = 0;
@@ -243,7 +243,7 @@ namespace epSettingApp
                     
                     switch (dlg2.selected_device)
                     {
-                        case 0:    // USB
+                        case (int)device_type.USB:
                             if (DeviceSelect.CheckUSBdevice() != "")
                             {
                                 if(encFlag == 1)
@@ -268,7 +268,7 @@ namespace epSettingApp
                                 dlg.ShowDialog();
                             }
                             break;
-                        case 1:    // e-Platform
+                        case (int)device_type.epDevice:
                             if (DeviceSelect.CheckEPdevice().Contains("EP-") == true)
                             {
                                 jobj.Output(tmpJson, tmpDir2 + "Configuration_e-Signage_setting.dat", false);
@@ -352,7 +352,7 @@ namespace epSettingApp
                                 dlg.ShowDialog();
                             }
                             break;
-                        case 2:    // Other
+                        case (int)device_type.folder:
                             var dlg4 = new Microsoft.Win32.SaveFileDialog();
                             dlg4.FileName = "Configuration_e-Signage_setting.dat";
                             dlg4.Filter = "e-Signage S settings file (Configuration_e-Signage_setting.dat)|Configuration_e-Signage_setting.dat";
@@ -772,7 +772,7 @@ namespace epSettingApp
                     Log("ESSettings_get : " + dev_window.selected_device);
                     switch (dev_window.selected_device)
                     {
-                        case 0:    // USB
+                        case (int)device_type.USB:
                             if (DeviceSelect.CheckUSBdevice() == "")
                             {
                                 var dlg = new MsgDialog2();
@@ -785,10 +785,10 @@ namespace epSettingApp
                                 EP_ESsetting_loadFromUSB();
                             }
                             break;
-                        case 1:    // e-Platform
+                        case (int)device_type.epDevice:
                             EPSettings_get("es");
                             break;
-                        case 2:    // Other
+                        case (int)device_type.folder:
                             ESsettings_load();
                             break;
                         default:
