@@ -399,17 +399,17 @@ namespace epSettingApp {
 
         public static void Encrypt(Stream ifs, Stream ofs, string password) {
             byte[] key = GenerateByteKey(password);
-            using var des = new System.Security.Cryptography.AesCryptoServiceProvider() {
+            using var aes = new System.Security.Cryptography.AesCryptoServiceProvider() {
                 BlockSize = 128,
                 KeySize = 128,
                 Mode = System.Security.Cryptography.CipherMode.CBC,
                 Padding = System.Security.Cryptography.PaddingMode.PKCS7,
                 Key = key
             };
-            des.GenerateIV();
-            var iv = des.IV;
+            aes.GenerateIV();
+            var iv = aes.IV;
             ofs.Write(iv, 0, KeyLength);
-            using (var transform = des.CreateEncryptor()) {
+            using (var transform = aes.CreateEncryptor()) {
                 using (var cs = new System.Security.Cryptography.CryptoStream(ofs, transform, System.Security.Cryptography.CryptoStreamMode.Write)) {
                     while (true) {
                         byte[] byte_array = new byte[1024];
@@ -423,7 +423,7 @@ namespace epSettingApp {
 
         public static void Decrypt(Stream ifs, Stream ofs, string password) {
             byte[] key = GenerateByteKey(password);
-            using var des = new System.Security.Cryptography.AesCryptoServiceProvider() {
+            using var aes = new System.Security.Cryptography.AesCryptoServiceProvider() {
                 BlockSize = 128,
                 KeySize = 128,
                 Mode = System.Security.Cryptography.CipherMode.CBC,
@@ -432,9 +432,9 @@ namespace epSettingApp {
             };
             var iv = new byte[KeyLength];
             ifs.Read(iv, 0, KeyLength);
-            des.IV = iv;
+            aes.IV = iv;
 
-            using (var transform = des.CreateDecryptor()) {
+            using (var transform = aes.CreateDecryptor()) {
                 using (var cs = new System.Security.Cryptography.CryptoStream(ofs, transform, System.Security.Cryptography.CryptoStreamMode.Write)) {
                     while (true) {
                         byte[] byte_array = new byte[1024];
@@ -589,8 +589,8 @@ namespace epSettingApp {
                     msgd.btn_OK.Content = this.Resources["str_send"];
                     bool? dr = msgd.ShowDialog();
                     if (dr == true) {
-                        string zipfile = System.IO.Path.GetDirectoryName(Assembly.GetEntryAssembly().Location) + "\\tmp\\ConfigurationService\\Operation\\Command.dat";
-                        using (StreamWriter sw = new StreamWriter(zipfile, false, Encoding.UTF8)) {
+                        string commandfile = System.IO.Path.GetDirectoryName(Assembly.GetEntryAssembly().Location) + "\\tmp\\ConfigurationService\\Operation\\Command.dat";
+                        using (StreamWriter sw = new StreamWriter(commandfile, false, Encoding.UTF8)) {
                             sw.WriteLine(command);
                         }
 
@@ -599,14 +599,14 @@ namespace epSettingApp {
                             encrypt_dlg.Owner = this;
                             dr = encrypt_dlg.ShowDialog();
                             if (dr == true) {
-                                Zip_fromFile(zipfile, "Command.zip", encryptKey);
+                                Zip_fromFile(commandfile, "Command.zip", encryptKey);
                             }
                             else {
                                 return false;
                             }
                         }
                         else {
-                            Zip_fromFile(zipfile, "Command.zip", "");
+                            Zip_fromFile(commandfile, "Command.zip", "");
                         }
 
                         EP_setting_delete("ConfigurationService\\Operation", "Result_Command.txt");

@@ -547,9 +547,9 @@ namespace epSettingApp
                 JsonCreator js = new JsonCreator();
                 var jsontext = js.Create(ep_set);
 
-                var DeviceSelect = new DeviceSelect() { Owner = this };
-                DeviceSelect.selected_device = (int)device_type.USB;
-                var dialogResult = DeviceSelect.ShowDialog();
+                var deviceSelect = new DeviceSelect() { Owner = this };
+                deviceSelect.selected_device = (int)device_type.USB;
+                var dialogResult = deviceSelect.ShowDialog();
 
                 if (dialogResult == true)
                 {
@@ -560,7 +560,7 @@ namespace epSettingApp
                         // the outer catch ends the save with nothing written.
                         encrypt_status = int.Parse(GetValueString("SETTINGS", "UseEncrypt", inifile));
                     }
-                    switch (DeviceSelect.selected_device)
+                    switch (deviceSelect.selected_device)
                     {
                         case (int)device_type.USB:
                             if (DeviceSelect.CheckUSBdevice() != "")
@@ -673,44 +673,44 @@ namespace epSettingApp
                             }
                             break;
                         case (int)device_type.folder:
-                            SaveFileDialog afd = new SaveFileDialog();
-                            afd.FileName = "Configuration_system_setting.dat";
-                            afd.Filter = "ePoster Setting file (Configuration_system_setting.dat)|Configuration_system_setting.dat";
-                            afd.Title = "保存先を選択してください (Select saving path.)";
-                            dialogResult = afd.ShowDialog();
+                            SaveFileDialog saveFileDialog = new SaveFileDialog();
+                            saveFileDialog.FileName = "Configuration_system_setting.dat";
+                            saveFileDialog.Filter = "ePoster Setting file (Configuration_system_setting.dat)|Configuration_system_setting.dat";
+                            saveFileDialog.Title = "保存先を選択してください (Select saving path.)";
+                            dialogResult = saveFileDialog.ShowDialog();
 
                             if (dialogResult == true)
                             {
                                 // The .dat goes to the chosen path and is deleted only after
                                 // Zip_fromFile returns true.
-                                js.Output(jsontext, afd.FileName, false);
+                                js.Output(jsontext, saveFileDialog.FileName, false);
 
                                 if (encrypt_status == 1)
                                 {
                                     var encdialog = new EncryptControl() { Owner = this };
                                     dialogResult = encdialog.ShowDialog();
-                                    if (dialogResult == true && Zip_fromFile(afd.FileName, "Configuration_system_setting.zip", encryptKey))
+                                    if (dialogResult == true && Zip_fromFile(saveFileDialog.FileName, "Configuration_system_setting.zip", encryptKey))
                                     {
                                         if (File.Exists(tmpDir2 + "Password.dat"))
                                         {
                                             // The pending password zip is copied next to the
                                             // chosen file, overwriting an existing one, and the
                                             // marker is then cleared.
-                                            File.Copy(tmpDir2 + "Password.zip", System.IO.Path.GetDirectoryName(afd.FileName) + @"\Password.zip", true);
+                                            File.Copy(tmpDir2 + "Password.zip", System.IO.Path.GetDirectoryName(saveFileDialog.FileName) + @"\Password.zip", true);
                                             File.Delete(tmpDir2 + "Password.dat");
                                         }
                                         var msgResult = new MsgDialog2() { Owner = this, msgDialog2 = { Content = this.Resources["str_EPsettingSaved"] } }.ShowDialog();
 
-                                        File.Delete(afd.FileName);
+                                        File.Delete(saveFileDialog.FileName);
                                     }
                                 }
                                 else
                                 {
-                                    if (Zip_fromFile(afd.FileName, "Configuration_system_setting.zip", ""))
+                                    if (Zip_fromFile(saveFileDialog.FileName, "Configuration_system_setting.zip", ""))
                                     {
                                         var msgResult = new MsgDialog2() { Owner = this, msgDialog2 = { Content = this.Resources["str_EPsettingSaved"] } }.ShowDialog();
 
-                                        File.Delete(afd.FileName);
+                                        File.Delete(saveFileDialog.FileName);
                                     }
                                 }
                             }
@@ -725,11 +725,11 @@ namespace epSettingApp
         }
         private void SetLanguage(string cultureCode)
         {
-            ResourceDictionary Dictionary = new ResourceDictionary();
-            Dictionary.Source = new Uri("Resources/StringResource." + cultureCode + ".xaml", UriKind.Relative);
+            ResourceDictionary dictionary = new ResourceDictionary();
+            dictionary.Source = new Uri("Resources/StringResource." + cultureCode + ".xaml", UriKind.Relative);
             // Each call adds another merged dictionary without removing earlier ones. In WPF
             // lookup the last added dictionary wins, so the newest language takes effect.
-            this.Resources.MergedDictionaries.Add(Dictionary);
+            this.Resources.MergedDictionaries.Add(dictionary);
         }
 
         private void EPsetting_Language_tool_SelectionChanged(object sender, SelectionChangedEventArgs e)

@@ -624,14 +624,14 @@ namespace epSettingApp
 
                 if (deviceSelect.ShowDialog() == true)
                 {
-                    int encoding = 0;
+                    int useEncrypt = 0;
 
                     if (File.Exists(inifile))
                     {
                         // The encryption choice is read only when the ini file exists, and
                         // otherwise saves are plain. A missing or non-numeric value throws into
                         // the save-failed message.
-                        encoding = int.Parse(GetValueString("SETTINGS", "UseEncrypt", inifile));
+                        useEncrypt = int.Parse(GetValueString("SETTINGS", "UseEncrypt", inifile));
                     }
 
                     switch (deviceSelect.selected_device)
@@ -639,7 +639,7 @@ namespace epSettingApp
                         case (int)device_type.USB:
                             if (DeviceSelect.CheckUSBdevice() != "")
                             {
-                                if (encoding == 1)
+                                if (useEncrypt == 1)
                                 {
                                     EncryptControl window = new epSettingApp.EncryptControl();
                                     window.Owner = this;
@@ -719,7 +719,7 @@ namespace epSettingApp
 
                             if (dialog.ShowDialog() == true)
                             {
-                                if (encoding == 1)
+                                if (useEncrypt == 1)
                                 {
                                     EncryptControl window = new epSettingApp.EncryptControl();
                                     window.Owner = this;
@@ -1011,17 +1011,17 @@ namespace epSettingApp
                 {
                     if ((d.DriveType == DriveType.Removable) && (d.IsReady == true))
                     {
-                        string filePathTest1 = d.RootDirectory.FullName + @"\Slideshow\";
-                        string filePathTest2 = d.RootDirectory.FullName + @"\ConfigurationService\Operation\";
+                        string slideshowDir = d.RootDirectory.FullName + @"\Slideshow\";
+                        string operationDir = d.RootDirectory.FullName + @"\ConfigurationService\Operation\";
 
-                        if (!Directory.Exists(filePathTest1))
+                        if (!Directory.Exists(slideshowDir))
                         {
-                            Directory.CreateDirectory(filePathTest1);
+                            Directory.CreateDirectory(slideshowDir);
                         }
 
-                        if (!Directory.Exists(filePathTest2))
+                        if (!Directory.Exists(operationDir))
                         {
-                            Directory.CreateDirectory(filePathTest2);
+                            Directory.CreateDirectory(operationDir);
                         }
 
                         try
@@ -1031,14 +1031,14 @@ namespace epSettingApp
                             msg.msgDialog.Content = Resources["str_deleteUSB_Completed"];
                             if (msg.ShowDialog() == true)
                             {
-                                DirectoryInfo dirInfo = new DirectoryInfo(filePathTest1);
+                                DirectoryInfo dirInfo = new DirectoryInfo(slideshowDir);
 
                                 foreach (FileInfo file in dirInfo.EnumerateFiles())
                                 {
                                     file.Delete();
                                 }
 
-                                string zip_file = filePathTest2 + @"Configuration_SlideShow_setting.zip";
+                                string zip_file = operationDir + @"Configuration_SlideShow_setting.zip";
 
                                 if (System.IO.File.Exists(zip_file))
                                 {
@@ -1052,11 +1052,11 @@ namespace epSettingApp
                                 {
                                     Zip_fromFile(tmpDir, zip_file, encryptKey);
 
-                                    File.Delete(filePathTest1 + @"config.json");
+                                    File.Delete(slideshowDir + @"config.json");
 
                                     if (File.Exists(tmpDir2 + @"Password.dat"))
                                     {
-                                        File.Copy(tmpDir2 + @"Password.zip", filePathTest2 + @"Password.zip", true);
+                                        File.Copy(tmpDir2 + @"Password.zip", operationDir + @"Password.zip", true);
                                         File.Delete(tmpDir2 + @"Password.dat");
                                     }
                                 }
@@ -1066,7 +1066,7 @@ namespace epSettingApp
 
                                     foreach (FileInfo file in dirInfo2.EnumerateFiles())
                                     {
-                                        file.CopyTo(filePathTest1 + file.Name, true);
+                                        file.CopyTo(slideshowDir + file.Name, true);
                                     }
                                 }
                                 MsgDialog2 msg2 = new MsgDialog2();

@@ -182,24 +182,24 @@ namespace epSettingApp
 
                 try
                 {
-                    using (StreamReader tim2 = new StreamReader(tmpDir0 + "Timezone.csv", Encoding.UTF8))
+                    using (StreamReader reader = new StreamReader(tmpDir0 + "Timezone.csv", Encoding.UTF8))
                     {
-                        while (!tim2.EndOfStream)
+                        while (!reader.EndOfStream)
                         {
-                            String[] linedata = tim2.ReadLine().Split(',');
+                            String[] linedata = reader.ReadLine().Split(',');
                             // For a row a,b,c,d the item text is "UTC " + a + d + " (" + c + ")".
                             // Only the Asia/Tokyo row uses b in place of d. Column c is the zone
                             // name compared with ep_set.Timezone.
-                            String tim_stri = "UTC " + linedata[0] + linedata[3] + " (" + linedata[2] + ")";
+                            String timezone_combobox_text = "UTC " + linedata[0] + linedata[3] + " (" + linedata[2] + ")";
                             if (linedata[2] == "Asia/Tokyo")
                             {
-                                tim_stri = "UTC " + linedata[0] + linedata[1] + " (" + linedata[2] + ")";
+                                timezone_combobox_text = "UTC " + linedata[0] + linedata[1] + " (" + linedata[2] + ")";
                             }
                             // There is no break, so the whole file is read and the last matching
                             // row wins. With no match the selection is left unchanged.
                             if (ep_set.Timezone == linedata[2])
                             {
-                                EPsetting_Timezone.SelectedItem = tim_stri;
+                                EPsetting_Timezone.SelectedItem = timezone_combobox_text;
                             }
                         }
                     }
@@ -540,15 +540,15 @@ namespace epSettingApp
                             // only once. A line matching none of the codes ends polling without a
                             // message.
                             timer2.Stop();
-                            StreamReader tim = new StreamReader(tmpDir2 + "Result_Configuration_system_setting.txt", Encoding.GetEncoding("UTF-8"));
-                            string stri = tim.ReadLine();
-                            tim.Close();
+                            StreamReader sr = new StreamReader(tmpDir2 + "Result_Configuration_system_setting.txt", Encoding.GetEncoding("UTF-8"));
+                            string line = sr.ReadLine();
+                            sr.Close();
 
                             // Negative codes are tested before "0", so a line holding both is
                             // reported as a failure. An empty result file makes ReadLine return
                             // null, and the exception from Contains is swallowed by the catch
                             // below with nothing reported.
-                            if (stri.Contains("-1"))
+                            if (line.Contains("-1"))
                             {
                                 // A failure code also stops the settings poll and hides the
                                 // progress dialog. On success timer keeps running, so Timer_Tick
@@ -561,7 +561,7 @@ namespace epSettingApp
                                 msgbox.ShowDialog();
                                 Log("Fail (-1) - Confiuration_System_setting");
                             }
-                            else if (stri.Contains("-2"))
+                            else if (line.Contains("-2"))
                             {
                                 timer.Stop();
                                 pdlg.Visibility = Visibility.Collapsed;
@@ -572,7 +572,7 @@ namespace epSettingApp
                                 Log("Fail (-2) - Encryption key mismatch - Configuration_System_setting");
 
                             }
-                            else if (stri.Contains("-3"))
+                            else if (line.Contains("-3"))
                             {
                                 timer.Stop();
                                 pdlg.Visibility = Visibility.Collapsed;
@@ -582,7 +582,7 @@ namespace epSettingApp
                                 msgbox.ShowDialog();
                                 Log("Fail (-3) - Encryption activation status mismatch - Configuration_System_setting");
                             }
-                            else if (stri.Contains("0"))
+                            else if (line.Contains("0"))
                             {
                                 MsgDialog2 msgbox = new MsgDialog2();
                                 msgbox.Owner = this;
@@ -597,11 +597,11 @@ namespace epSettingApp
                         if (EP_setting_download("ConfigurationService\\Operation", "Result_Configuration_e-Signage_setting.txt"))
                         {
                             timer2.Stop();
-                            StreamReader tim = new StreamReader(tmpDir2 + "Result_Configuration_e-Signage_setting.txt", Encoding.GetEncoding("UTF-8"));
-                            string stri = tim.ReadLine();
-                            tim.Close();
+                            StreamReader sr = new StreamReader(tmpDir2 + "Result_Configuration_e-Signage_setting.txt", Encoding.GetEncoding("UTF-8"));
+                            string line = sr.ReadLine();
+                            sr.Close();
 
-                            if (stri.Contains("-1"))
+                            if (line.Contains("-1"))
                             {
                                 
                                 timer.Stop();
@@ -612,7 +612,7 @@ namespace epSettingApp
                                 msgbox.ShowDialog();
                                 Log("Fail (-1) - Confiuration_e-Signage_setting");
                             }
-                            else if (stri.Contains("-2"))
+                            else if (line.Contains("-2"))
                             {
                                 timer.Stop();
                                 pdlg.Visibility = Visibility.Collapsed;
@@ -623,7 +623,7 @@ namespace epSettingApp
                                 Log("Fail (-2) - Encryption ley mismatch - Configuration e-Signage setting");
 
                             }
-                            else if (stri.Contains("-3"))
+                            else if (line.Contains("-3"))
                             {
                                 timer.Stop();
                                 pdlg.Visibility = Visibility.Collapsed;
@@ -633,7 +633,7 @@ namespace epSettingApp
                                 msgbox.ShowDialog();
                                 Log("Fail (-3) - Encryption activation status mismatch - Configuration e-Signage setting");
                             }
-                            else if (stri.Contains("0"))
+                            else if (line.Contains("0"))
                             {
                                 MsgDialog2 msgbox = new MsgDialog2();
                                 msgbox.Owner = this;
@@ -651,10 +651,10 @@ namespace epSettingApp
                             {
                                 timer2.Stop();
                                 StreamReader sr = new StreamReader(tmpDir2 + "Result_Command.txt", Encoding.GetEncoding("UTF-8"));
-                                string stri = sr.ReadLine();
+                                string line = sr.ReadLine();
                                 sr.Close();
 
-                                if (stri.Contains("-1"))
+                                if (line.Contains("-1"))
                                 {
                                     timer.Stop();
                                     pdlg.Visibility = Visibility.Collapsed;
@@ -665,7 +665,7 @@ namespace epSettingApp
                                     Log("Fail (-1) - Command");
 
                                 }
-                                else if (stri.Contains("-2"))
+                                else if (line.Contains("-2"))
                                 {
                                     timer.Stop();
                                     pdlg.Visibility = Visibility.Collapsed;
@@ -676,7 +676,7 @@ namespace epSettingApp
                                     Log("Fail (-2) - Encryption ley mismatch - Command");
 
                                 }
-                                else if (stri.Contains("-3"))
+                                else if (line.Contains("-3"))
                                 {
                                     timer.Stop();
                                     pdlg.Visibility = Visibility.Collapsed;
@@ -686,7 +686,7 @@ namespace epSettingApp
                                     msgbox.ShowDialog();
                                     Log("Fail (-3) - Encryption activation status mismatch - Command");
                                 }
-                                else if (stri.Contains("0"))
+                                else if (line.Contains("0"))
                                 {
                                     MsgDialog2 msgbox = new MsgDialog2();
                                     msgbox.Owner = this;
@@ -711,10 +711,10 @@ namespace epSettingApp
                         if (EP_setting_download("ConfigurationService\\Operation", "Result_image_test.txt"))
                         {
                             timer2.Stop();
-                            StreamReader tim = new StreamReader(tmpDir2 + "Result_image_test.txt", Encoding.GetEncoding("UTF-8"));
-                            string stri = tim.ReadLine();
-                            tim.Close();
-                            if (stri.Contains("0"))
+                            StreamReader sr = new StreamReader(tmpDir2 + "Result_image_test.txt", Encoding.GetEncoding("UTF-8"));
+                            string line = sr.ReadLine();
+                            sr.Close();
+                            if (line.Contains("0"))
                             {
                                 MsgDialog2 msgbox = new MsgDialog2();
                                 msgbox.Owner = this;
@@ -771,10 +771,10 @@ namespace epSettingApp
                         if (EP_setting_download("ConfigurationService\\Operation", "Result_Password.txt"))
                         {
                             timer3.Stop();
-                            StreamReader tim = new StreamReader(tmpDir2 + "Result_Password.txt", Encoding.GetEncoding("UTF-8"));
-                            string stri = tim.ReadLine();
-                            tim.Close();
-                            if (stri.Contains("-1"))
+                            StreamReader sr = new StreamReader(tmpDir2 + "Result_Password.txt", Encoding.GetEncoding("UTF-8"));
+                            string line = sr.ReadLine();
+                            sr.Close();
+                            if (line.Contains("-1"))
                             {
                                 timer.Stop();
                                 pdlg.Visibility = Visibility.Collapsed;
@@ -784,7 +784,7 @@ namespace epSettingApp
                                 msgbox.ShowDialog();
                                 Log("Fail (-1) - Password");
                             }
-                            else if (stri.Contains("-2"))
+                            else if (line.Contains("-2"))
                             {
                                 timer.Stop();
                                 pdlg.Visibility = Visibility.Collapsed;
@@ -794,7 +794,7 @@ namespace epSettingApp
                                 msgbox.ShowDialog();
                                 Log("Fail (-2) - Encryption activation status mismatch - Password");
                             }
-                            else if (stri.Contains("-3"))
+                            else if (line.Contains("-3"))
                             {
                                 timer.Stop();
                                 pdlg.Visibility = Visibility.Collapsed;
@@ -804,7 +804,7 @@ namespace epSettingApp
                                 msgbox.ShowDialog();
                                 Log("Fail (-3) - Encryption activation status mismatch - Password");
                             }
-                            else if (stri.Contains("0"))
+                            else if (line.Contains("0"))
                             {
                                 MsgDialog2 msgbox = new MsgDialog2();
                                 msgbox.Owner = this;

@@ -55,14 +55,14 @@ namespace epSettingApp
                     }
                     
 
-                    JsonCreator jobj = new JsonCreator();
+                    JsonCreator json = new JsonCreator();
                     if( fileName.Contains("_default"))
                     {
-                        jobj.Parse_ES(fileName);
+                        json.Parse_ES(fileName);
                     }
                     else
                     {
-                        jobj.Parse_ES2(fileName);
+                        json.Parse_ES2(fileName);
                     }
                     
 
@@ -227,13 +227,13 @@ namespace epSettingApp
                 ss2.setterminal_display_rotation = ESsetting_rotation.SelectedIndex.ToString();
 
 
-                JsonCreator jobj = new JsonCreator();
-                string tmpJson = jobj.Create(ep_ESset);
+                JsonCreator json = new JsonCreator();
+                string tmpJson = json.Create(ep_ESset);
 
-                var dlg2 = new DeviceSelect();
-                dlg2.Owner = this;
-                dlg2.selected_device = (int)device_type.USB;
-                if(dlg2.ShowDialog() == true)
+                var deviceSelect = new DeviceSelect();
+                deviceSelect.Owner = this;
+                deviceSelect.selected_device = (int)device_type.USB;
+                if(deviceSelect.ShowDialog() == true)
                 {
                     int encFlag = 0;
                     if (File.Exists(inifile))
@@ -241,16 +241,16 @@ namespace epSettingApp
                         encFlag = int.Parse(GetValueString("SETTINGS", "UseEncrypt", inifile));
                     }
                     
-                    switch (dlg2.selected_device)
+                    switch (deviceSelect.selected_device)
                     {
                         case (int)device_type.USB:
                             if (DeviceSelect.CheckUSBdevice() != "")
                             {
                                 if(encFlag == 1)
                                 {
-                                    var dlg3 = new EncryptControl();
-                                    dlg3.Owner = this;
-                                    if (dlg3.ShowDialog() == true)
+                                    var encdialog = new EncryptControl();
+                                    encdialog.Owner = this;
+                                    if (encdialog.ShowDialog() == true)
                                     {
                                         EP_ESsetting_saveToUSB("ConfigurationService\\Operation", "Configuration_e-Signage_setting.dat", true);
                                     }
@@ -271,13 +271,13 @@ namespace epSettingApp
                         case (int)device_type.epDevice:
                             if (DeviceSelect.CheckEPdevice().Contains("EP-") == true)
                             {
-                                jobj.Output(tmpJson, tmpDir2 + "Configuration_e-Signage_setting.dat", false);
+                                json.Output(tmpJson, tmpDir2 + "Configuration_e-Signage_setting.dat", false);
 
                                 if(encFlag == 1)
                                 {
-                                    var dlg3 = new EncryptControl();
-                                    dlg3.Owner = this;
-                                    if (dlg3.ShowDialog() == true)
+                                    var encdialog = new EncryptControl();
+                                    encdialog.Owner = this;
+                                    if (encdialog.ShowDialog() == true)
                                     {
                                         if (Zip_fromFile(tmpDir2 + "Configuration_e-Signage_setting.dat", "Configuration_e-Signage_setting.zip", encryptKey) == true)
                                         {
@@ -353,45 +353,45 @@ namespace epSettingApp
                             }
                             break;
                         case (int)device_type.folder:
-                            var dlg4 = new Microsoft.Win32.SaveFileDialog();
-                            dlg4.FileName = "Configuration_e-Signage_setting.dat";
-                            dlg4.Filter = "e-Signage S settings file (Configuration_e-Signage_setting.dat)|Configuration_e-Signage_setting.dat";
-                            dlg4.Title = "保存先を選択してください (Select saving path.)";
-                            if(dlg4.ShowDialog() == true)
+                            var saveFileDialog = new Microsoft.Win32.SaveFileDialog();
+                            saveFileDialog.FileName = "Configuration_e-Signage_setting.dat";
+                            saveFileDialog.Filter = "e-Signage S settings file (Configuration_e-Signage_setting.dat)|Configuration_e-Signage_setting.dat";
+                            saveFileDialog.Title = "保存先を選択してください (Select saving path.)";
+                            if(saveFileDialog.ShowDialog() == true)
                             {
-                                jobj.Output(tmpJson, dlg4.FileName, false);
+                                json.Output(tmpJson, saveFileDialog.FileName, false);
                                 if (encFlag == 1)
                                 {
-                                    var dlg5 = new EncryptControl();
-                                    dlg5.Owner = this;
-                                    if (dlg5.ShowDialog() == true)
+                                    var encdialog = new EncryptControl();
+                                    encdialog.Owner = this;
+                                    if (encdialog.ShowDialog() == true)
                                     {
-                                        if (Zip_fromFile(dlg4.FileName, "Configuration_e-Signage_setting.zip", encryptKey) == true)
+                                        if (Zip_fromFile(saveFileDialog.FileName, "Configuration_e-Signage_setting.zip", encryptKey) == true)
                                         {
                                             if (File.Exists(tmpDir2 + "Password.dat") == true)
                                             {
-                                                File.Copy(tmpDir2 + "Password.zip", System.IO.Path.GetDirectoryName(dlg4.FileName) + "\\Password.zip", true);
+                                                File.Copy(tmpDir2 + "Password.zip", System.IO.Path.GetDirectoryName(saveFileDialog.FileName) + "\\Password.zip", true);
                                                 File.Delete(tmpDir2 + "Password.dat");
 
                                             }
-                                            var dlg3 = new MsgDialog2();
-                                            dlg3.Owner = this;
-                                            dlg3.msgDialog2.Content = Resources["str_ESsettingSaved"];
-                                            dlg3.ShowDialog();
-                                            File.Delete(dlg4.FileName);
+                                            var savedDlg = new MsgDialog2();
+                                            savedDlg.Owner = this;
+                                            savedDlg.msgDialog2.Content = Resources["str_ESsettingSaved"];
+                                            savedDlg.ShowDialog();
+                                            File.Delete(saveFileDialog.FileName);
 
                                         }
                                     }
                                 }
                                 else
                                 {
-                                    if (Zip_fromFile(dlg4.FileName, "Configuration_e-Signage_setting.zip", "") == true)
+                                    if (Zip_fromFile(saveFileDialog.FileName, "Configuration_e-Signage_setting.zip", "") == true)
                                     {
-                                        var dlg3 = new MsgDialog2();
-                                        dlg3.Owner = this;
-                                        dlg3.msgDialog2.Content = Resources["str_ESsettingSaved"];
-                                        dlg3.ShowDialog();
-                                        File.Delete(dlg4.FileName);
+                                        var savedDlg = new MsgDialog2();
+                                        savedDlg.Owner = this;
+                                        savedDlg.msgDialog2.Content = Resources["str_ESsettingSaved"];
+                                        savedDlg.ShowDialog();
+                                        File.Delete(saveFileDialog.FileName);
                                     }
                                 }
                             }
@@ -607,11 +607,10 @@ namespace epSettingApp
                 aesProvider.Mode = CipherMode.ECB;
                 aesProvider.Padding = PaddingMode.PKCS7;
                 aesProvider.Key = key;
-                byte[] unByte = Encoding.UTF8.GetBytes(text);
+                byte[] plainBytes = Encoding.UTF8.GetBytes(text);
                 using (var encryptor = aesProvider.CreateEncryptor())
                 {
-                    string enByte = Convert.ToBase64String(encryptor.TransformFinalBlock(unByte, 0, unByte.Length)).Replace("+", "-").Replace("/", "_");
-                    return enByte;
+                    return Convert.ToBase64String(encryptor.TransformFinalBlock(plainBytes, 0, plainBytes.Length)).Replace("+", "-").Replace("/", "_");
                 }
             }
             else
@@ -629,18 +628,17 @@ namespace epSettingApp
             aesProvider.Mode = CipherMode.ECB;
             aesProvider.Padding = PaddingMode.PKCS7;
             aesProvider.Key = key;
-            byte[] enByte = Convert.FromBase64String(text.Replace("-", "+").Replace("_", "/"));
+            byte[] encryptedBytes = Convert.FromBase64String(text.Replace("-", "+").Replace("_", "/"));
             using (var decryptor = aesProvider.CreateDecryptor())
             {
-                byte[] unByte = decryptor.TransformFinalBlock(enByte, 0, enByte.Length);
-                return System.Text.Encoding.UTF8.GetString(unByte);
+                return Encoding.UTF8.GetString(decryptor.TransformFinalBlock(encryptedBytes, 0, encryptedBytes.Length));
             }
         }
 
 
         private bool EP_ESsetting_loadFromUSB()
         {
-            bool rr = false;
+            bool result = false;
             encryptKey = "";
 
             try
@@ -669,7 +667,7 @@ namespace epSettingApp
                                 dlg.Owner = this;
                                 dlg.msgDialog2.Content = Resources["str_load_settingCompleted"];
                                 dlg.ShowDialog();
-                                rr = true;
+                                result = true;
                             }
                             else
                             {
@@ -694,36 +692,36 @@ namespace epSettingApp
                 dlg.ShowDialog();
             }
            
-            return rr;
+            return result;
         }
 
         private void EP_ESsetting_saveToUSB(string foldername, string filename, bool encrypt)
         {
             try
             {
-                JsonCreator jobj = new JsonCreator();
+                JsonCreator json = new JsonCreator();
 
-                string tmpJson = jobj.Create(ep_ESset);
+                string tmpJson = json.Create(ep_ESset);
 
                 foreach (DriveInfo drive in DriveInfo.GetDrives())
                 {
                     if (drive.DriveType == DriveType.Removable)
                     {
-                        string fn2 = drive.RootDirectory.FullName + "\\" + foldername;
-                        string fn = fn2 + "\\" + filename;
+                        string dirpath = drive.RootDirectory.FullName + "\\" + foldername;
+                        string filepath = dirpath + "\\" + filename;
 
-                        if (fn.Contains("\\") && fn.Contains(".dat"))
+                        if (filepath.Contains("\\") && filepath.Contains(".dat"))
                         {
-                            jobj.Output(tmpJson, fn, false);
+                            json.Output(tmpJson, filepath, false);
                             if (encrypt)
                             {
-                                if (Zip_fromFile(fn, "Configuration_e-Signage_setting.zip", encryptKey) == true)
+                                if (Zip_fromFile(filepath, "Configuration_e-Signage_setting.zip", encryptKey) == true)
                                 {
-                                    File.Delete(fn);
+                                    File.Delete(filepath);
 
                                     if (File.Exists(tmpDir2 + "Password.dat") == true)
                                     {
-                                        File.Copy(tmpDir2 + "Password.zip", fn2 + "\\Password.zip", true);
+                                        File.Copy(tmpDir2 + "Password.zip", dirpath + "\\Password.zip", true);
                                         File.Delete(tmpDir2 + "Password.dat");
                                     }
                                     var dlg = new MsgDialog2();
@@ -734,9 +732,9 @@ namespace epSettingApp
                             }
                             else
                             {
-                                if (Zip_fromFile(fn, "Configuration_e-Signage_setting.zip", "") == true)
+                                if (Zip_fromFile(filepath, "Configuration_e-Signage_setting.zip", "") == true)
                                 {
-                                    File.Delete(fn);
+                                    File.Delete(filepath);
 
                                     var dlg = new MsgDialog2();
                                     dlg.msgDialog2.Content = Resources["str_savetoUSB_Completed"];
