@@ -30,7 +30,7 @@ namespace epSettingApp
             // Usbメモリが選択されているかどうか
             if (RadioButton_USBmemory.IsChecked == true)
             {
-                selected_device = (int)(MainWindow.device_type.USB);
+                selected_device = (int)MainWindow.device_type.USB;
                 DialogResult = true;
 
                 // ダイアログを閉じる

@@ -26,7 +26,7 @@ namespace epSettingApp
             // Usbメモリが選択されているかどうか
             if (RadioButton_USBmemory.IsChecked == true)
             {
-                selected_device = (int)(MainWindow.device_type.USB);
+                selected_device = (int)MainWindow.device_type.USB;
                 DialogResult = true;
 
                 // ダイアログを閉じる
@@ -35,7 +35,7 @@ namespace epSettingApp
             // フォルダが選択されているかどうか
             else if (RadioButton_folder.IsChecked == true)
             {
-                selected_device = (int)(MainWindow.device_type.folder);
+                selected_device = (int)MainWindow.device_type.folder;
                 DialogResult = true;
 
                 // ダイアログを閉じる

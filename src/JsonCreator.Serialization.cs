@@ -267,31 +267,22 @@ namespace epSettingApp
                                 // text, the last one read wins.
                                 if ( element.Key.Contains("panelinfo")) {
 
-                                    Panelinfo9 P9 = new Panelinfo9();
-                                    P9 = JsonSerializer.Deserialize<Panelinfo9>(element.Value[0]);
-
                                     // Only slot 0 is replaced. MainWindow.ep_ESset and each of its
                                     // arrays must already exist with at least one element, and the
                                     // other sections keep their current values.
-                                    MainWindow.ep_ESset.panelinfo_9[0] = P9;
+                                    MainWindow.ep_ESset.panelinfo_9[0] = JsonSerializer.Deserialize<Panelinfo9>(element.Value[0]);
                                 
                                 }
 
                                 if (element.Key.Contains("ftpserver")) {
 
-                                    Ftpserver9 F9 = new Ftpserver9();
-                                    F9 = JsonSerializer.Deserialize<Ftpserver9>(element.Value[0]);
-
-                                    MainWindow.ep_ESset.ftpserver_9[0] = F9;
+                                    MainWindow.ep_ESset.ftpserver_9[0] = JsonSerializer.Deserialize<Ftpserver9>(element.Value[0]);
                                 
                                 }
 
                                 if (element.Key.Contains("httpserver")) {
 
-                                    Httpserver9 HTT9 = new Httpserver9();
-                                    HTT9 = JsonSerializer.Deserialize<Httpserver9>(element.Value[0]);
-
-                                    MainWindow.ep_ESset.httpserver_9[0] = HTT9;
+                                    MainWindow.ep_ESset.httpserver_9[0] = JsonSerializer.Deserialize<Httpserver9>(element.Value[0]);
                                 }
                                 // This is tested separately from "httpserver" because neither
                                 // string contains the other. A key holding both strings would fill
@@ -299,10 +290,7 @@ namespace epSettingApp
                                 if (element.Key.Contains("httpclient"))
                                 {
 
-                                    Httpclient9 HT9 = new Httpclient9();
-                                    HT9 = JsonSerializer.Deserialize<Httpclient9>(element.Value[0]);
-
-                                    MainWindow.ep_ESset.httpclient_9[0] = HT9;
+                                    MainWindow.ep_ESset.httpclient_9[0] = JsonSerializer.Deserialize<Httpclient9>(element.Value[0]);
 
 
 
@@ -312,10 +300,7 @@ namespace epSettingApp
                                 if (element.Key.Contains("proxyserver"))
                                 {
 
-                                    Proxyserver9 P9 = new Proxyserver9();
-                                    P9 = JsonSerializer.Deserialize<Proxyserver9>(element.Value[0]);
-
-                                    MainWindow.ep_ESset.proxyserver_9[0] = P9;
+                                    MainWindow.ep_ESset.proxyserver_9[0] = JsonSerializer.Deserialize<Proxyserver9>(element.Value[0]);
 
 
                                 }
@@ -323,21 +308,14 @@ namespace epSettingApp
                                 if (element.Key.Contains("settingpanel"))
                                 {
 
-                                    Settingpanel9 S9 = new Settingpanel9();
-                                    S9 = JsonSerializer.Deserialize<Settingpanel9>(element.Value[0]);
-
-                                    MainWindow.ep_ESset.settingpanel_9[0] = S9;
+                                    MainWindow.ep_ESset.settingpanel_9[0] = JsonSerializer.Deserialize<Settingpanel9>(element.Value[0]);
 
 
                                 }
                                 if (element.Key.Contains("settingterminal"))
                                 {
 
-                                    Settingterminal9 ST9 = new Settingterminal9();
-                                    ST9 = JsonSerializer.Deserialize<Settingterminal9>(element.Value[0]);
-                                    
-
-                                    MainWindow.ep_ESset.settingterminal_9[0] = ST9;
+                                    MainWindow.ep_ESset.settingterminal_9[0] = JsonSerializer.Deserialize<Settingterminal9>(element.Value[0]);
 
 
                                 }

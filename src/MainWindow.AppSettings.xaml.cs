@@ -633,7 +633,7 @@ namespace epSettingApp {
                     MsgDialog2 msgd2 = new MsgDialog2();
                     msgd2.Owner = this;
                     msgd2.msgDialog2.Content = this.Resources["str_connectError"];
-                    bool? dr = msgd2.ShowDialog();
+                    msgd2.ShowDialog();
                     return false;
                 }
             }

@@ -58,7 +58,7 @@ namespace epSettingApp
                     // to select a file and nothing is loaded.
                     if (!fileName.Contains(".dat"))
                     {
-                        var msgResult = new MsgDialog2() { Owner = this, msgDialog2 = { Content = this.Resources["str_selectFile"] } }.ShowDialog();
+                        new MsgDialog2() { Owner = this, msgDialog2 = { Content = this.Resources["str_selectFile"] } }.ShowDialog();
                         return false;
                     }
                 }
@@ -640,7 +640,7 @@ namespace epSettingApp
                                                 timercount = 0;
                                                 timer2.Start();
 
-                                                var msgResult = new MsgDialog2() { Owner = this, msgDialog2 = { Content = this.Resources["str_EPsettingSaved"] } }.ShowDialog();
+                                                new MsgDialog2() { Owner = this, msgDialog2 = { Content = this.Resources["str_EPsettingSaved"] } }.ShowDialog();
                                             }
                                         }
                                     }
@@ -662,7 +662,7 @@ namespace epSettingApp
                                             timercount = 0;
                                             timer2.Start();
 
-                                            var msgResult = new MsgDialog2() { Owner = this, msgDialog2 = { Content = this.Resources["str_EPsettingSaved"] } }.ShowDialog();
+                                            new MsgDialog2() { Owner = this, msgDialog2 = { Content = this.Resources["str_EPsettingSaved"] } }.ShowDialog();
                                         }
                                     }
                                 }
@@ -699,7 +699,7 @@ namespace epSettingApp
                                             File.Copy(tmpDir2 + "Password.zip", System.IO.Path.GetDirectoryName(saveFileDialog.FileName) + @"\Password.zip", true);
                                             File.Delete(tmpDir2 + "Password.dat");
                                         }
-                                        var msgResult = new MsgDialog2() { Owner = this, msgDialog2 = { Content = this.Resources["str_EPsettingSaved"] } }.ShowDialog();
+                                        new MsgDialog2() { Owner = this, msgDialog2 = { Content = this.Resources["str_EPsettingSaved"] } }.ShowDialog();
 
                                         File.Delete(saveFileDialog.FileName);
                                     }
@@ -708,7 +708,7 @@ namespace epSettingApp
                                 {
                                     if (Zip_fromFile(saveFileDialog.FileName, "Configuration_system_setting.zip", ""))
                                     {
-                                        var msgResult = new MsgDialog2() { Owner = this, msgDialog2 = { Content = this.Resources["str_EPsettingSaved"] } }.ShowDialog();
+                                        new MsgDialog2() { Owner = this, msgDialog2 = { Content = this.Resources["str_EPsettingSaved"] } }.ShowDialog();
 
                                         File.Delete(saveFileDialog.FileName);
                                     }
@@ -798,12 +798,12 @@ namespace epSettingApp
 
                         if (GetStatus_SettingsData_fromFile(settingfile))
                         {
-                            var msgResult = new MsgDialog2() { Owner = this, msgDialog2 = { Content = this.Resources["str_load_settingCompleted"] } }.ShowDialog();
+                            new MsgDialog2() { Owner = this, msgDialog2 = { Content = this.Resources["str_load_settingCompleted"] } }.ShowDialog();
                             result = true;
                         }
                         else
                         {
-                            var msgResult = new MsgDialog2() { Owner = this, msgDialog2 = { Content = this.Resources["str_load_settingFailed"] } }.ShowDialog();
+                            new MsgDialog2() { Owner = this, msgDialog2 = { Content = this.Resources["str_load_settingFailed"] } }.ShowDialog();
                         }
                         break;
                     }
@@ -811,7 +811,7 @@ namespace epSettingApp
             }
             catch
             {
-                var msgResult = new MsgDialog2() { Owner = this, msgDialog2 = { Content = this.Resources["str_load_settingFailed"] } }.ShowDialog();
+                new MsgDialog2() { Owner = this, msgDialog2 = { Content = this.Resources["str_load_settingFailed"] } }.ShowDialog();
             }
             return result;
         }
@@ -842,12 +842,12 @@ namespace epSettingApp
 
                         if (GetSettingsData_fromFile(settingfile))
                         {
-                            var msgResult = new MsgDialog2() { Owner = this, msgDialog2 = { Content = this.Resources["str_load_settingCompleted"] } }.ShowDialog();
+                            new MsgDialog2() { Owner = this, msgDialog2 = { Content = this.Resources["str_load_settingCompleted"] } }.ShowDialog();
                             result = true;
                         }
                         else
                         {
-                            var msgResult = new MsgDialog2() { Owner = this, msgDialog2 = { Content = this.Resources["str_load_settingFailed"] } }.ShowDialog();
+                            new MsgDialog2() { Owner = this, msgDialog2 = { Content = this.Resources["str_load_settingFailed"] } }.ShowDialog();
                         }
                         break;
                     }
@@ -855,7 +855,7 @@ namespace epSettingApp
             }
             catch
             {
-                var msgResult = new MsgDialog2() { Owner = this, msgDialog2 = { Content = this.Resources["str_load_settingFailed"] } }.ShowDialog();
+                new MsgDialog2() { Owner = this, msgDialog2 = { Content = this.Resources["str_load_settingFailed"] } }.ShowDialog();
             }
             return result;
         }
@@ -900,7 +900,7 @@ namespace epSettingApp
                                         File.Copy(tmpDir2 + "Password.zip", dirpath + @"\Password.zip", true);
                                         File.Delete(tmpDir2 + "Password.dat");
                                     }
-                                    var msgResult = new MsgDialog2() { Owner = this, msgDialog2 = { Content = this.Resources["str_savetoUSB_Completed"] } }.ShowDialog();
+                                    new MsgDialog2() { Owner = this, msgDialog2 = { Content = this.Resources["str_savetoUSB_Completed"] } }.ShowDialog();
                                 }
                             }
                             else
@@ -908,13 +908,13 @@ namespace epSettingApp
                                 if (Zip_fromFile(filepath, "Configuration_system_setting.zip",""))
                                 {
                                     File.Delete(filepath);
-                                    var msgResult = new MsgDialog2() { Owner = this, msgDialog2 = { Content = this.Resources["str_savetoUSB_Completed"] } }.ShowDialog();
+                                    new MsgDialog2() { Owner = this, msgDialog2 = { Content = this.Resources["str_savetoUSB_Completed"] } }.ShowDialog();
                                 }
                             }
                         }
                         else
                         {
-                            var msgResult = new MsgDialog2() { Owner = this, msgDialog2 = { Content = this.Resources["str_savetoUSB_Failed"] } }.ShowDialog();
+                            new MsgDialog2() { Owner = this, msgDialog2 = { Content = this.Resources["str_savetoUSB_Failed"] } }.ShowDialog();
 
                         }
                         break;

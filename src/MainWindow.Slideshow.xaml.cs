@@ -641,7 +641,7 @@ namespace epSettingApp
                             {
                                 if (useEncrypt == 1)
                                 {
-                                    EncryptControl window = new epSettingApp.EncryptControl();
+                                    EncryptControl window = new EncryptControl();
                                     window.Owner = this;
 
                                     if (window.ShowDialog() == true)
@@ -721,7 +721,7 @@ namespace epSettingApp
                             {
                                 if (useEncrypt == 1)
                                 {
-                                    EncryptControl window = new epSettingApp.EncryptControl();
+                                    EncryptControl window = new EncryptControl();
                                     window.Owner = this;
 
                                     if (window.ShowDialog() == true)
@@ -1610,10 +1610,7 @@ namespace epSettingApp
         {
             try
             {                
-                var bmpImage = new BitmapImage();
-
-                bmpImage.BeginInit();
-                bmpImage = (BitmapImage)bmpSource;
+                var bmpImage = (BitmapImage)bmpSource;
 
                 if (EP_SSsetting_landport.SelectedIndex == 0)
                 {

@@ -178,10 +178,8 @@ namespace epSettingApp
                     }
                 }
 
-                Panelinfo9 pp = ep_ESset.panelinfo_9[0];
-                pp.save_dir = Convert.ToInt32(ESsetting_ContentStorage.SelectedIndex).ToString();
-                Settingterminal9 st = ep_ESset.settingterminal_9[0];
-                st.setterminal_auto_start = Convert.ToInt32(ESsetting_launch.IsOn).ToString();
+                ep_ESset.panelinfo_9[0].save_dir = ESsetting_ContentStorage.SelectedIndex.ToString();
+                ep_ESset.settingterminal_9[0].setterminal_auto_start = Convert.ToInt32(ESsetting_launch.IsOn).ToString();
 
 
                 ep_ESset.panelinfo_9[0].panel_name = ESsetting_panelName.Text;
@@ -189,8 +187,7 @@ namespace epSettingApp
                 ep_ESset.panelinfo_9[0].comment1 = ESsetting_comment1.Text;
                 ep_ESset.panelinfo_9[0].comment2 = ESsetting_comment2.Text;
                 ep_ESset.panelinfo_9[0].comment3 = ESsetting_comment3.Text;
-                Panelinfo9 pp2 = ep_ESset.panelinfo_9[0];
-                pp2.deliv_mode = ESsetting_deliveryMethod.SelectedIndex.ToString();
+                ep_ESset.panelinfo_9[0].deliv_mode = ESsetting_deliveryMethod.SelectedIndex.ToString();
 
                 ep_ESset.ftpserver_9[0].port_no = ESsetting_FTP_port.Text;
                 ep_ESset.ftpserver_9[0].user = ESsetting_FTP_user.Text;
@@ -200,10 +197,8 @@ namespace epSettingApp
                 ep_ESset.httpserver_9[0].user = ESsetting_HTTP_user.Text;
                 ep_ESset.httpserver_9[0].pass = Encrypt(ESsetting_HTTP_pw.Password);
 
-                Httpclient9 hh = ep_ESset.httpclient_9[0];
-                hh.poll_lowmode_enable = Convert.ToInt32(!ESsetting_HTTPmode.IsOn).ToString();
-                Httpclient9 hh2 = ep_ESset.httpclient_9[0];
-                hh2.poll_adjclock_enable = Convert.ToInt32(!ESsetting_clockAdjust.IsOn).ToString();
+                ep_ESset.httpclient_9[0].poll_lowmode_enable = Convert.ToInt32(!ESsetting_HTTPmode.IsOn).ToString();
+                ep_ESset.httpclient_9[0].poll_adjclock_enable = Convert.ToInt32(!ESsetting_clockAdjust.IsOn).ToString();
 
                 ep_ESset.panelinfo_9[0].tenant_id = ESsetting_groupID.Text;
                 ep_ESset.panelinfo_9[0].viewer_id = ESsetting_playerID.Text;
@@ -214,8 +209,7 @@ namespace epSettingApp
                 ep_ESset.proxyserver_9[0].pass = Encrypt(ESsetting_proxy_pw.Password);
 
 
-                Settingterminal9 ss = ep_ESset.settingterminal_9[0];
-                ss.setterminal_monitor_reboot = Convert.ToInt32(!ESsetting_reboot.IsOn).ToString();
+                ep_ESset.settingterminal_9[0].setterminal_monitor_reboot = Convert.ToInt32(!ESsetting_reboot.IsOn).ToString();
 
                 System.Globalization.CultureInfo ri = new System.Globalization.CultureInfo("en-GB");
                 string rbTime = ESsetting_rebootTime.SelectedDateTime.Value.ToString("t", ri);
@@ -223,8 +217,7 @@ namespace epSettingApp
 
                 ep_ESset.panelinfo_9[0].usb_dialog_display = ESsetting_USB_dialogTime.Text;
 
-                Settingterminal9 ss2 = ep_ESset.settingterminal_9[0];
-                ss2.setterminal_display_rotation = ESsetting_rotation.SelectedIndex.ToString();
+                ep_ESset.settingterminal_9[0].setterminal_display_rotation = ESsetting_rotation.SelectedIndex.ToString();
 
 
                 JsonCreator json = new JsonCreator();
