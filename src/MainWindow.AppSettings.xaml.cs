@@ -487,16 +487,16 @@ namespace epSettingApp {
         }
 
         /// <summary>
-        /// Extracts every entry into tmpDir2 and returns tmpDir2 without its trailing backslash.
+        /// Extracts every entry into tmpOperationDir and returns tmpOperationDir without its trailing backslash.
         /// A missing or wrong password throws, so callers can try the next key.
         /// </summary>
         public string Unzip_toFile(string zipPath, string password) {
             using (ZipFile zip = ZipFile.Read(zipPath)) {
                 foreach (ZipEntry entry in zip) {
-                    entry.ExtractWithPassword(tmpDir2, ExtractExistingFileAction.OverwriteSilently, password == "" ? null : password);
+                    entry.ExtractWithPassword(tmpOperationDir, ExtractExistingFileAction.OverwriteSilently, password == "" ? null : password);
                 }
             }
-            return tmpDir2.TrimEnd('\\');
+            return tmpOperationDir.TrimEnd('\\');
         }
 
         private void Btn_Setting_AllReset_Click(object sender, RoutedEventArgs e) {
@@ -666,7 +666,7 @@ namespace epSettingApp {
                     msgd.btn_OK.Content = this.Resources["str_send"];
                     bool? dr = msgd.ShowDialog();
                     if (dr == true) {
-                        string testfile = tmpDir2 + "image_test.dat";
+                        string testfile = tmpOperationDir + "image_test.dat";
                         using (StreamWriter sw = new StreamWriter(testfile, false, Encoding.UTF8)) {
                             sw.WriteLine(testNo);
                         }

@@ -50,9 +50,9 @@ namespace epSettingApp
         /// These paths are based on the executable's folder and end in a backslash, so a file name
         /// can be appended directly.
         /// </summary>
-        public static string tmpDir0 = Path.GetDirectoryName(myAssembly.Location) + "\\tmp\\";
-        public static string tmpDir = Path.GetDirectoryName(myAssembly.Location) + "\\tmp\\Slideshow\\";
-        public static string tmpDir2 = Path.GetDirectoryName(myAssembly.Location) + "\\tmp\\ConfigurationService\\Operation\\";
+        public static string tmpRootDir = Path.GetDirectoryName(myAssembly.Location) + "\\tmp\\";
+        public static string tmpSlideshowDir = Path.GetDirectoryName(myAssembly.Location) + "\\tmp\\Slideshow\\";
+        public static string tmpOperationDir = Path.GetDirectoryName(myAssembly.Location) + "\\tmp\\ConfigurationService\\Operation\\";
         /// <summary>
         /// Relative to the current working directory, which need not be the executable's folder.
         /// </summary>
@@ -74,7 +74,7 @@ namespace epSettingApp
         private static Brush BtnTreeItem_normalForeground = new SolidColorBrush(Color.FromArgb(255, 255, 255, 255));
 
         /// <summary>
-        /// Renders each PDF page to PNG at 300 DPI, saves it in tmpDir, and appends the bitmap to
+        /// Renders each PDF page to PNG at 300 DPI, saves it in tmpSlideshowDir, and appends the bitmap to
         /// pdfPages and the file name to imageLists. Neither list is cleared here, so successive
         /// calls accumulate. Pages finished before a failure stay in both lists and on disk.
         /// </summary>
@@ -119,7 +119,7 @@ namespace epSettingApp
                             // FileMode.Create overwrites an existing file, so loading the same PDF
                             // again replaces its images while the names are appended to imageLists
                             // again.
-                            using (Stream fs = new FileStream(Path.Combine(tmpDir, fileName), FileMode.Create))
+                            using (Stream fs = new FileStream(Path.Combine(tmpSlideshowDir, fileName), FileMode.Create))
                             {
                                 var encoder = new PngBitmapEncoder();
                                 encoder.Frames.Add(BitmapFrame.Create(image));

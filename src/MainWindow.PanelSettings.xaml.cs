@@ -186,7 +186,7 @@ namespace epSettingApp
                 {
                     // A missing file or a row with fewer than four columns drops to the catch and
                     // selects the first timezone, even after a match.
-                    using (System.IO.StreamReader reader = new System.IO.StreamReader(tmpDir0 + "Timezone.csv", Encoding.UTF8))
+                    using (System.IO.StreamReader reader = new System.IO.StreamReader(tmpRootDir + "Timezone.csv", Encoding.UTF8))
                     {
                         while (!reader.EndOfStream)
                         {
@@ -485,7 +485,7 @@ namespace epSettingApp
 
                 try
                 {
-                    using (System.IO.StreamReader reader = new System.IO.StreamReader(tmpDir0 + "Timezone.csv", Encoding.UTF8))
+                    using (System.IO.StreamReader reader = new System.IO.StreamReader(tmpRootDir + "Timezone.csv", Encoding.UTF8))
                     {
                         while (!reader.EndOfStream)
                         {
@@ -590,9 +590,9 @@ namespace epSettingApp
                             // A device counts as connected only when its name contains "EP-".
                             if (DeviceSelect.CheckEPdevice().Contains("EP-"))
                             {
-                                // The plain .dat is written to tmpDir2 first and deleted only
+                                // The plain .dat is written to tmpOperationDir first and deleted only
                                 // after zipping succeeds.
-                                js.Output(jsontext, tmpDir2 + "Configuration_system_setting.dat", false);
+                                js.Output(jsontext, tmpOperationDir + "Configuration_system_setting.dat", false);
 
                                 if (encrypt_status == 1)
                                 {
@@ -600,24 +600,24 @@ namespace epSettingApp
                                     dialogResult = encdialog.ShowDialog();
                                     if (dialogResult == true)
                                     {
-                                        if (Zip_fromFile(tmpDir2 + "Configuration_system_setting.dat", "Configuration_system_setting.zip", encryptKey))
+                                        if (Zip_fromFile(tmpOperationDir + "Configuration_system_setting.dat", "Configuration_system_setting.zip", encryptKey))
                                         {
-                                            File.Delete(tmpDir2 + "Configuration_system_setting.dat");
+                                            File.Delete(tmpOperationDir + "Configuration_system_setting.dat");
 
                                             // The old result file is removed before each upload.
                                             EP_setting_delete(@"ConfigurationService\Operation", @"Result_Configuration_system_setting.txt");
                                             if (EP_setting_upload(@"ConfigurationService\Operation", @"Configuration_system_setting.zip"))
                                             {
-                                                // Password.dat in tmpDir2 marks a pending password
+                                                // Password.dat in tmpOperationDir marks a pending password
                                                 // change. Password.zip is uploaded and, once that
                                                 // succeeds, the marker deleted so it is sent only
                                                 // once, and only on the encrypted path.
-                                                if (File.Exists(tmpDir2 + "Password.dat"))
+                                                if (File.Exists(tmpOperationDir + "Password.dat"))
                                                 {
                                                     EP_setting_delete(@"ConfigurationService\Operation", @"Result_Password.txt");
                                                     if (EP_setting_upload(@"ConfigurationService\Operation", @"Password.zip"))
                                                     {
-                                                        File.Delete(tmpDir2 + "Password.dat");
+                                                        File.Delete(tmpOperationDir + "Password.dat");
                                                     }
 
                                                     // Removing before adding keeps exactly one handler
@@ -647,9 +647,9 @@ namespace epSettingApp
                                 }
                                 else
                                 {
-                                    if (Zip_fromFile(tmpDir2 + "Configuration_system_setting.dat", "Configuration_system_setting.zip", ""))
+                                    if (Zip_fromFile(tmpOperationDir + "Configuration_system_setting.dat", "Configuration_system_setting.zip", ""))
                                     {
-                                        File.Delete(tmpDir2 + "Configuration_system_setting.dat");
+                                        File.Delete(tmpOperationDir + "Configuration_system_setting.dat");
 
                                         EP_setting_delete(@"ConfigurationService\Operation", @"Result_Configuration_system_setting.txt");
                                         if (EP_setting_upload(@"ConfigurationService\Operation", @"Configuration_system_setting.zip"))
@@ -691,13 +691,13 @@ namespace epSettingApp
                                     dialogResult = encdialog.ShowDialog();
                                     if (dialogResult == true && Zip_fromFile(saveFileDialog.FileName, "Configuration_system_setting.zip", encryptKey))
                                     {
-                                        if (File.Exists(tmpDir2 + "Password.dat"))
+                                        if (File.Exists(tmpOperationDir + "Password.dat"))
                                         {
                                             // The pending password zip is copied next to the
                                             // chosen file, overwriting an existing one, and the
                                             // marker is then cleared.
-                                            File.Copy(tmpDir2 + "Password.zip", System.IO.Path.GetDirectoryName(saveFileDialog.FileName) + @"\Password.zip", true);
-                                            File.Delete(tmpDir2 + "Password.dat");
+                                            File.Copy(tmpOperationDir + "Password.zip", System.IO.Path.GetDirectoryName(saveFileDialog.FileName) + @"\Password.zip", true);
+                                            File.Delete(tmpOperationDir + "Password.dat");
                                         }
                                         new MsgDialog2() { Owner = this, msgDialog2 = { Content = this.Resources["str_EPsettingSaved"] } }.ShowDialog();
 
@@ -895,10 +895,10 @@ namespace epSettingApp
                                     File.Delete(filepath);
                                     // Same pending-password handling as the other save targets,
                                     // done only when encrypting.
-                                    if (File.Exists(tmpDir2 + "Password.dat"))
+                                    if (File.Exists(tmpOperationDir + "Password.dat"))
                                     {
-                                        File.Copy(tmpDir2 + "Password.zip", dirpath + @"\Password.zip", true);
-                                        File.Delete(tmpDir2 + "Password.dat");
+                                        File.Copy(tmpOperationDir + "Password.zip", dirpath + @"\Password.zip", true);
+                                        File.Delete(tmpOperationDir + "Password.dat");
                                     }
                                     new MsgDialog2() { Owner = this, msgDialog2 = { Content = this.Resources["str_savetoUSB_Completed"] } }.ShowDialog();
                                 }

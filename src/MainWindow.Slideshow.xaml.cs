@@ -76,7 +76,7 @@ namespace epSettingApp
 
                     try
                     {
-                        File.Delete(System.IO.Path.Combine(tmpDir, del_file));
+                        File.Delete(System.IO.Path.Combine(tmpSlideshowDir, del_file));
                     }
                     catch (Exception)
                     {
@@ -121,7 +121,7 @@ namespace epSettingApp
                         imageLists.Remove(del_files[i]);
                         try
                         {
-                            File.Delete(System.IO.Path.Combine(tmpDir, del_files[i]));
+                            File.Delete(System.IO.Path.Combine(tmpSlideshowDir, del_files[i]));
                         }
                         catch (Exception)
                         {
@@ -162,7 +162,7 @@ namespace epSettingApp
         }
 
         /// <summary>
-        /// Images are copied into tmpDir and only their file names go into the list. PDFs with text
+        /// Images are copied into tmpSlideshowDir and only their file names go into the list. PDFs with text
         /// go to mutool (PDF_Load), others to Windows' own PDF renderer.
         /// </summary>
         private async void Btn_imageListAdd_Click(object sender, RoutedEventArgs e)
@@ -193,7 +193,7 @@ namespace epSettingApp
                         else
                         {
                             string name = System.IO.Path.GetFileName(fileName);
-                            File.Copy(fileName, tmpDir + name, true);
+                            File.Copy(fileName, tmpSlideshowDir + name, true);
                             if (!imageLists.Contains(name))
                             {
                                 imageLists.Add(name);
@@ -253,7 +253,7 @@ namespace epSettingApp
 
                 var bmpImage = new BitmapImage();
                 bmpImage.BeginInit();
-                bmpImage.UriSource = new Uri(System.IO.Path.Combine(tmpDir, imageLists[index]));
+                bmpImage.UriSource = new Uri(System.IO.Path.Combine(tmpSlideshowDir, imageLists[index]));
                 bmpImage.CacheOption = BitmapCacheOption.OnLoad;
                 bmpImage.CreateOptions = BitmapCreateOptions.IgnoreImageCache;
                 PDF_ImageView(bmpImage);
@@ -305,9 +305,9 @@ namespace epSettingApp
         }
 
         /// <summary>
-        /// A zip is unpacked into tmpDir2 and its config.json is read; any other file is read as
+        /// A zip is unpacked into tmpOperationDir and its config.json is read; any other file is read as
         /// the settings themselves. The images it lists that stand beside it are copied into
-        /// tmpDir, unless it already lies there (after a download from the display).
+        /// tmpSlideshowDir, unless it already lies there (after a download from the display).
         /// </summary>
         private bool GetSSsettingData_fromFile(string fileName)
         {
@@ -349,13 +349,13 @@ namespace epSettingApp
                 ep_SSset = js.Parse_SS(fileName);
 
                 string folder = System.IO.Path.GetFullPath(System.IO.Path.GetDirectoryName(fileName) + "\\");
-                if (!string.Equals(folder, tmpDir, StringComparison.OrdinalIgnoreCase))
+                if (!string.Equals(folder, tmpSlideshowDir, StringComparison.OrdinalIgnoreCase))
                 {
                     foreach (string image in ep_SSset.imageList)
                     {
                         if (File.Exists(folder + image))
                         {
-                            File.Copy(folder + image, tmpDir + image, true);
+                            File.Copy(folder + image, tmpSlideshowDir + image, true);
                         }
                     }
                 }
@@ -401,7 +401,7 @@ namespace epSettingApp
         }
 
         /// <summary>
-        /// Empties tmpDir, loads the default slideshow settings and marks that no file is loaded.
+        /// Empties tmpSlideshowDir, loads the default slideshow settings and marks that no file is loaded.
         /// </summary>
         private void EP_SSsetting_clear()
         {
@@ -409,7 +409,7 @@ namespace epSettingApp
             {
                 try
                 {
-                    DirectoryInfo dir = new DirectoryInfo(tmpDir);
+                    DirectoryInfo dir = new DirectoryInfo(tmpSlideshowDir);
                     foreach (FileInfo file in dir.EnumerateFiles())
                     {
                         file.Delete();
@@ -417,7 +417,7 @@ namespace epSettingApp
                 }
                 catch { }
 
-                GetSSsettingData_fromFile(tmpDir0 + "\\config_default.json");
+                GetSSsettingData_fromFile(tmpRootDir + "\\config_default.json");
 
                 prev_image.Source = null;
                 prev_image_p.Source = null;
@@ -612,9 +612,9 @@ namespace epSettingApp
 
                 JsonCreator json = new JsonCreator();
                 string encodedData = json.Create(ep_SSset);
-                // The name is appended with no separator, so tmpDir must end with a backslash. The
+                // The name is appended with no separator, so tmpSlideshowDir must end with a backslash. The
                 // same holds in GetThumbnailName.
-                json.Output(encodedData, tmpDir + @"config.json", false);
+                json.Output(encodedData, tmpSlideshowDir + @"config.json", false);
 
                 DeviceSelect deviceSelect = new DeviceSelect();
                 deviceSelect.Owner = this;
@@ -737,16 +737,16 @@ namespace epSettingApp
                                             System.IO.File.Delete(zipPath);
                                         }
 
-                                        Zip_fromFile(tmpDir, zipPath, encryptKey);
+                                        Zip_fromFile(tmpSlideshowDir, zipPath, encryptKey);
                                         File.Delete(System.IO.Path.GetDirectoryName(dialog.FileName) + @"\config.json");
 
                                         // Password.zip is copied only while the Password.dat
                                         // marker exists. The marker is then deleted, so the next
                                         // save skips the copy unless it is recreated.
-                                        if (File.Exists(tmpDir2 + @"Password.dat"))
+                                        if (File.Exists(tmpOperationDir + @"Password.dat"))
                                         {
-                                            File.Copy(tmpDir2 + @"Password.zip", System.IO.Path.GetDirectoryName(dialog.FileName) + @"\Password.zip", true);
-                                            File.Delete(tmpDir2 + @"Password.dat");
+                                            File.Copy(tmpOperationDir + @"Password.zip", System.IO.Path.GetDirectoryName(dialog.FileName) + @"\Password.zip", true);
+                                            File.Delete(tmpOperationDir + @"Password.dat");
                                         }
                                         MsgDialog2 msg = new MsgDialog2();
                                         msg.Owner = this;
@@ -756,10 +756,10 @@ namespace epSettingApp
                                 }
                                 else
                                 {
-                                    // Without encryption, every file in tmpDir, images and
+                                    // Without encryption, every file in tmpSlideshowDir, images and
                                     // config.json, is copied next to the chosen path, overwriting
                                     // files with the same name.
-                                    DirectoryInfo dirInfo = new DirectoryInfo(tmpDir);
+                                    DirectoryInfo dirInfo = new DirectoryInfo(tmpSlideshowDir);
 
                                     foreach (FileInfo file in dirInfo.EnumerateFiles())
                                     {
@@ -813,7 +813,7 @@ namespace epSettingApp
                 ep_SSset.imageCount = ep_SSset.imageList.Count;
 
                 JsonCreator json = new JsonCreator();
-                json.Output(json.Create(ep_SSset), tmpDir + @"config.json", false);
+                json.Output(json.Create(ep_SSset), tmpSlideshowDir + @"config.json", false);
 
                 EP_SSsetting_saveToUSB(false);
             }
@@ -1050,19 +1050,19 @@ namespace epSettingApp
                                 // without config.json.
                                 if (encrypt)
                                 {
-                                    Zip_fromFile(tmpDir, zip_file, encryptKey);
+                                    Zip_fromFile(tmpSlideshowDir, zip_file, encryptKey);
 
                                     File.Delete(slideshowDir + @"config.json");
 
-                                    if (File.Exists(tmpDir2 + @"Password.dat"))
+                                    if (File.Exists(tmpOperationDir + @"Password.dat"))
                                     {
-                                        File.Copy(tmpDir2 + @"Password.zip", operationDir + @"Password.zip", true);
-                                        File.Delete(tmpDir2 + @"Password.dat");
+                                        File.Copy(tmpOperationDir + @"Password.zip", operationDir + @"Password.zip", true);
+                                        File.Delete(tmpOperationDir + @"Password.dat");
                                     }
                                 }
                                 else
                                 {
-                                    DirectoryInfo dirInfo2 = new DirectoryInfo(tmpDir);
+                                    DirectoryInfo dirInfo2 = new DirectoryInfo(tmpSlideshowDir);
 
                                     foreach (FileInfo file in dirInfo2.EnumerateFiles())
                                     {
@@ -1263,7 +1263,7 @@ namespace epSettingApp
 
         /// <summary>
         /// Downloads filename from foldername (such as ConfigurationService\Operation) on an "EP-"
-        /// device into tmpDir2. The polls call it every 2 seconds while a reply is awaited, so it
+        /// device into tmpOperationDir. The polls call it every 2 seconds while a reply is awaited, so it
         /// shows no message; true only when the file was downloaded.
         /// </summary>
         private bool EP_setting_download(string foldername, string filename)
@@ -1327,7 +1327,7 @@ namespace epSettingApp
         }
 
         /// <summary>
-        /// Sends tmpDir2 + filename into foldername. The delete pass runs first: it removes a file
+        /// Sends tmpOperationDir + filename into foldername. The delete pass runs first: it removes a file
         /// of that name there and sets device_upload and Operation_folderid, which the upload
         /// relies on.
         /// </summary>
@@ -1339,7 +1339,7 @@ namespace epSettingApp
                 if (EP_setting_delete(foldername, filename))
                 {
                     device_upload.Connect();
-                    device_upload.UploadFile(Operation_folderid, tmpDir2 + filename);
+                    device_upload.UploadFile(Operation_folderid, tmpOperationDir + filename);
                     device_upload.Disconnect();
                     Log("EP_setting_upload(" + filename + ") : success");
                     Completed = true;
@@ -1451,7 +1451,7 @@ namespace epSettingApp
 
         /// <summary>
         /// foldername is a backslash path: its first part is looked for in folder and the rest
-        /// below it. In the last folder, filename is downloaded into tmpDir2 ("download", true when
+        /// below it. In the last folder, filename is downloaded into tmpOperationDir ("download", true when
         /// done) or deleted when there ("delete", true once the folder is reached).
         /// </summary>
         private bool DisplayFolderContents_Operation(PortableDevice device, PortableDeviceFolder folder, string foldername, string filename, string flag)
@@ -1482,7 +1482,7 @@ namespace epSettingApp
                                     SettingsInfo_fileid = portableDeviceObject1.Id;
                                     if (flag == "download")
                                     {
-                                        device.DownloadFile((PortableDeviceFile)portableDeviceObject1, tmpDir2);
+                                        device.DownloadFile((PortableDeviceFile)portableDeviceObject1, tmpOperationDir);
                                         Completed = true;
                                     }
                                     else if (flag == "delete")
@@ -1540,9 +1540,9 @@ namespace epSettingApp
                             if (File.Exists(imagepath))
                             {
                                 string thumbnail = GetThumbnailName(imagepath, pdfName);
-                                // Each page is moved into tmpDir under a unique name, and only the
+                                // Each page is moved into tmpSlideshowDir under a unique name, and only the
                                 // bare file name goes into the list. Saving and deleting rebuild
-                                // the path from tmpDir.
+                                // the path from tmpSlideshowDir.
                                 File.Move(imagepath, thumbnail);
                                 ThumbnailPathList.Add(System.IO.Path.GetFileName(thumbnail));
                             }
@@ -1581,8 +1581,8 @@ namespace epSettingApp
         }
 
         /// <summary>
-        /// Picks the first free "&lt;pdf file name&gt;_&lt;n&gt;&lt;page extension&gt;" in tmpDir.
-        /// For example, "a.pdf" with a ".png" page gives "a.pdf_1.png". If any file in tmpDir
+        /// Picks the first free "&lt;pdf file name&gt;_&lt;n&gt;&lt;page extension&gt;" in tmpSlideshowDir.
+        /// For example, "a.pdf" with a ".png" page gives "a.pdf_1.png". If any file in tmpSlideshowDir
         /// already has the base name "a.pdf_1", whatever its extension, it tries "a.pdf_2.png", and
         /// so on.
         /// </summary>
@@ -1593,10 +1593,10 @@ namespace epSettingApp
             string newThumbnailPath;
             do
             {
-                newThumbnailPath = tmpDir + System.IO.Path.GetFileName(pdfName) + "_" + count + System.IO.Path.GetExtension(sourcePath);
+                newThumbnailPath = tmpSlideshowDir + System.IO.Path.GetFileName(pdfName) + "_" + count + System.IO.Path.GetExtension(sourcePath);
                 string newThumbnailName = System.IO.Path.GetFileNameWithoutExtension(newThumbnailPath);
                 count++;
-                IsExist = Directory.GetFiles(tmpDir).Any(file => System.IO.Path.GetFileNameWithoutExtension(file) == newThumbnailName);
+                IsExist = Directory.GetFiles(tmpSlideshowDir).Any(file => System.IO.Path.GetFileNameWithoutExtension(file) == newThumbnailName);
 
             } while (IsExist);
             return newThumbnailPath;

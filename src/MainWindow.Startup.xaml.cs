@@ -79,13 +79,13 @@ namespace epSettingApp
             try
             {
                 // Create tmp directory
-                if (!(Directory.Exists(tmpDir)))
+                if (!(Directory.Exists(tmpSlideshowDir)))
                 {
-                    Directory.CreateDirectory(tmpDir);
+                    Directory.CreateDirectory(tmpSlideshowDir);
                 }
-                if (!(Directory.Exists(tmpDir2)))
+                if (!(Directory.Exists(tmpOperationDir)))
                 {
-                    Directory.CreateDirectory(tmpDir2);
+                    Directory.CreateDirectory(tmpOperationDir);
                 }
 
                 Assembly asmb = Assembly.GetEntryAssembly();
@@ -184,7 +184,7 @@ namespace epSettingApp
                     bool id_matched = false;
                     // Each row needs at least four comma-separated columns, or the indexing
                     // throws into the fallback below.
-                    using (StreamReader sr = new StreamReader(tmpDir0 + "Timezone.csv", System.Text.Encoding.UTF8))
+                    using (StreamReader sr = new StreamReader(tmpRootDir + "Timezone.csv", System.Text.Encoding.UTF8))
                     {
                         while (sr.EndOfStream == false)
                         {
@@ -243,7 +243,7 @@ namespace epSettingApp
                 };
 
                 // Default SSsettings
-                GetSSsettingData_fromFile(tmpDir0 + "\\config_default.json");
+                GetSSsettingData_fromFile(tmpRootDir + "\\config_default.json");
                 EP_SSsetting_intervalh.IsEnabled = false;
                 EP_SSsetting_interval.IsEnabled = false;
 

@@ -182,7 +182,7 @@ namespace epSettingApp
 
                 try
                 {
-                    using (StreamReader reader = new StreamReader(tmpDir0 + "Timezone.csv", Encoding.UTF8))
+                    using (StreamReader reader = new StreamReader(tmpRootDir + "Timezone.csv", Encoding.UTF8))
                     {
                         while (!reader.EndOfStream)
                         {
@@ -363,9 +363,9 @@ namespace epSettingApp
                         {
                             // Local copies from an earlier request are deleted only after a
                             // successful upload, so Timer_Tick cannot load stale data.
-                            File.Delete(tmpDir2 + "Settings_info.zip");
-                            File.Delete(tmpDir2 + "system_setting_info.dat");
-                            File.Delete(tmpDir2 + "e-Signage_setting_info.dat");
+                            File.Delete(tmpOperationDir + "Settings_info.zip");
+                            File.Delete(tmpOperationDir + "system_setting_info.dat");
+                            File.Delete(tmpOperationDir + "e-Signage_setting_info.dat");
 
                             Log("Command send : GET_CURRENT_SETTINGS");
 
@@ -432,7 +432,7 @@ namespace epSettingApp
             try {
                 EP_setting_download("ConfigurationService\\Operation", "Settings_info.zip");
 
-                int getret = GetStatus_SettingsFile(tmpDir2 + "Settings_info.zip");
+                int getret = GetStatus_SettingsFile(tmpOperationDir + "Settings_info.zip");
                 if (getret == 1)
                 {
                     // The timer is stopped before anything that may throw. An exception further
@@ -443,7 +443,7 @@ namespace epSettingApp
                     // "es" each run only one.
                     if (timer.Tag.ToString() == "ep" || timer.Tag.ToString() == "status")
                     {
-                        if (GetStatus_SettingsData_fromFile(tmpDir2 + "system_setting_info.dat"))
+                        if (GetStatus_SettingsData_fromFile(tmpOperationDir + "system_setting_info.dat"))
                         {
                             timer.Stop();
                             pdlg.Visibility = Visibility.Collapsed;
@@ -475,7 +475,7 @@ namespace epSettingApp
                     if (timer.Tag.ToString() == "es" || timer.Tag.ToString() == "status")
                     {
                         pdlg.Visibility = Visibility.Collapsed;
-                        if (GetESsettingsData_fromFile(tmpDir2 + "e-Signage_setting_info.dat"))
+                        if (GetESsettingsData_fromFile(tmpOperationDir + "e-Signage_setting_info.dat"))
                         {
                             timer.Stop();
                             MsgDialog2 msgbox = new MsgDialog2();
@@ -540,7 +540,7 @@ namespace epSettingApp
                             // only once. A line matching none of the codes ends polling without a
                             // message.
                             timer2.Stop();
-                            StreamReader sr = new StreamReader(tmpDir2 + "Result_Configuration_system_setting.txt", Encoding.GetEncoding("UTF-8"));
+                            StreamReader sr = new StreamReader(tmpOperationDir + "Result_Configuration_system_setting.txt", Encoding.GetEncoding("UTF-8"));
                             string line = sr.ReadLine();
                             sr.Close();
 
@@ -597,7 +597,7 @@ namespace epSettingApp
                         if (EP_setting_download("ConfigurationService\\Operation", "Result_Configuration_e-Signage_setting.txt"))
                         {
                             timer2.Stop();
-                            StreamReader sr = new StreamReader(tmpDir2 + "Result_Configuration_e-Signage_setting.txt", Encoding.GetEncoding("UTF-8"));
+                            StreamReader sr = new StreamReader(tmpOperationDir + "Result_Configuration_e-Signage_setting.txt", Encoding.GetEncoding("UTF-8"));
                             string line = sr.ReadLine();
                             sr.Close();
 
@@ -650,7 +650,7 @@ namespace epSettingApp
                             if (EP_setting_download("ConfigurationService\\Operation", "Result_Command.txt"))
                             {
                                 timer2.Stop();
-                                StreamReader sr = new StreamReader(tmpDir2 + "Result_Command.txt", Encoding.GetEncoding("UTF-8"));
+                                StreamReader sr = new StreamReader(tmpOperationDir + "Result_Command.txt", Encoding.GetEncoding("UTF-8"));
                                 string line = sr.ReadLine();
                                 sr.Close();
 
@@ -711,7 +711,7 @@ namespace epSettingApp
                         if (EP_setting_download("ConfigurationService\\Operation", "Result_image_test.txt"))
                         {
                             timer2.Stop();
-                            StreamReader sr = new StreamReader(tmpDir2 + "Result_image_test.txt", Encoding.GetEncoding("UTF-8"));
+                            StreamReader sr = new StreamReader(tmpOperationDir + "Result_image_test.txt", Encoding.GetEncoding("UTF-8"));
                             string line = sr.ReadLine();
                             sr.Close();
                             if (line.Contains("0"))
@@ -771,7 +771,7 @@ namespace epSettingApp
                         if (EP_setting_download("ConfigurationService\\Operation", "Result_Password.txt"))
                         {
                             timer3.Stop();
-                            StreamReader sr = new StreamReader(tmpDir2 + "Result_Password.txt", Encoding.GetEncoding("UTF-8"));
+                            StreamReader sr = new StreamReader(tmpOperationDir + "Result_Password.txt", Encoding.GetEncoding("UTF-8"));
                             string line = sr.ReadLine();
                             sr.Close();
                             if (line.Contains("-1"))
@@ -876,7 +876,7 @@ namespace epSettingApp
         }
 
         /// <summary>
-        /// Resets the form: empties tmpDir2, loads the default settings file from tmpDir0, and
+        /// Resets the form: empties tmpOperationDir, loads the default settings file from tmpRootDir, and
         /// disables the network fields when networking is off.
         /// </summary>
         private void EPsettings_clear()
@@ -886,7 +886,7 @@ namespace epSettingApp
                 // Only files are deleted, not subfolders. The inner catch lets the reset continue
                 // past a locked file, but the first failure ends the loop and later files stay.
                 try {
-                    DirectoryInfo dir = new DirectoryInfo(tmpDir2);
+                    DirectoryInfo dir = new DirectoryInfo(tmpOperationDir);
                     foreach (FileInfo file in dir.EnumerateFiles())
                     {
                         file.Delete();
@@ -894,7 +894,7 @@ namespace epSettingApp
                 }
                 catch { }
 
-                string defaultfile = tmpDir0 + "\\Configuration_system_setting_default.dat";
+                string defaultfile = tmpRootDir + "\\Configuration_system_setting_default.dat";
                 GetSettingsData_fromFile(defaultfile);
 
                 // Runs after the defaults are loaded so the enabled state follows the loaded

@@ -264,7 +264,7 @@ namespace epSettingApp
                         case (int)device_type.epDevice:
                             if (DeviceSelect.CheckEPdevice().Contains("EP-") == true)
                             {
-                                json.Output(tmpJson, tmpDir2 + "Configuration_e-Signage_setting.dat", false);
+                                json.Output(tmpJson, tmpOperationDir + "Configuration_e-Signage_setting.dat", false);
 
                                 if(encFlag == 1)
                                 {
@@ -272,9 +272,9 @@ namespace epSettingApp
                                     encdialog.Owner = this;
                                     if (encdialog.ShowDialog() == true)
                                     {
-                                        if (Zip_fromFile(tmpDir2 + "Configuration_e-Signage_setting.dat", "Configuration_e-Signage_setting.zip", encryptKey) == true)
+                                        if (Zip_fromFile(tmpOperationDir + "Configuration_e-Signage_setting.dat", "Configuration_e-Signage_setting.zip", encryptKey) == true)
                                         {
-                                            File.Delete(tmpDir2 + "Configuration_e-Signage_setting.dat");
+                                            File.Delete(tmpOperationDir + "Configuration_e-Signage_setting.dat");
                                             EP_setting_delete("ConfigurationService\\Operation", "Result_Configuration_e-Signage_setting.txt");
 
                                             if (EP_setting_upload("ConfigurationService\\Operation", "Configuration_e-Signage_setting.zip") == false)
@@ -282,12 +282,12 @@ namespace epSettingApp
                                                 return;
                                             }
 
-                                            if (File.Exists(tmpDir2 + "Password.dat") == true)
+                                            if (File.Exists(tmpOperationDir + "Password.dat") == true)
                                             {
                                                 EP_setting_delete("ConfigurationService\\Operation", "Result_Password.txt");
                                                 if (EP_setting_upload("ConfigurationService\\Operation", "Password.zip"))
                                                 {
-                                                    File.Delete(tmpDir2 + "Password.dat");
+                                                    File.Delete(tmpOperationDir + "Password.dat");
                                                 }
                                                 timer3.Tick -= Timer_Tick_result3;
                                                 timer3.Tick += Timer_Tick_result3;
@@ -314,9 +314,9 @@ namespace epSettingApp
                                 }
                                 else
                                 {
-                                    if (Zip_fromFile(tmpDir2 + "Configuration_e-Signage_setting.dat", "Configuration_e-Signage_setting.zip", "") == true)
+                                    if (Zip_fromFile(tmpOperationDir + "Configuration_e-Signage_setting.dat", "Configuration_e-Signage_setting.zip", "") == true)
                                     {
-                                        File.Delete(tmpDir2 + "Configuration_e-Signage_setting.dat");
+                                        File.Delete(tmpOperationDir + "Configuration_e-Signage_setting.dat");
                                         EP_setting_delete("ConfigurationService\\Operation", "Result_Configuration_e-Signage_setting.txt");
 
                                         if (EP_setting_upload("ConfigurationService\\Operation", "Configuration_e-Signage_setting.zip") == false)
@@ -361,10 +361,10 @@ namespace epSettingApp
                                     {
                                         if (Zip_fromFile(saveFileDialog.FileName, "Configuration_e-Signage_setting.zip", encryptKey) == true)
                                         {
-                                            if (File.Exists(tmpDir2 + "Password.dat") == true)
+                                            if (File.Exists(tmpOperationDir + "Password.dat") == true)
                                             {
-                                                File.Copy(tmpDir2 + "Password.zip", System.IO.Path.GetDirectoryName(saveFileDialog.FileName) + "\\Password.zip", true);
-                                                File.Delete(tmpDir2 + "Password.dat");
+                                                File.Copy(tmpOperationDir + "Password.zip", System.IO.Path.GetDirectoryName(saveFileDialog.FileName) + "\\Password.zip", true);
+                                                File.Delete(tmpOperationDir + "Password.dat");
 
                                             }
                                             var savedDlg = new MsgDialog2();
@@ -712,10 +712,10 @@ namespace epSettingApp
                                 {
                                     File.Delete(filepath);
 
-                                    if (File.Exists(tmpDir2 + "Password.dat") == true)
+                                    if (File.Exists(tmpOperationDir + "Password.dat") == true)
                                     {
-                                        File.Copy(tmpDir2 + "Password.zip", dirpath + "\\Password.zip", true);
-                                        File.Delete(tmpDir2 + "Password.dat");
+                                        File.Copy(tmpOperationDir + "Password.zip", dirpath + "\\Password.zip", true);
+                                        File.Delete(tmpOperationDir + "Password.dat");
                                     }
                                     var dlg = new MsgDialog2();
                                     dlg.Owner = this;
@@ -845,7 +845,7 @@ namespace epSettingApp
             try
             {
                 // "_default" in the name makes GetESsettingsData_fromFile read it whole (Parse_ES).
-                GetESsettingsData_fromFile(tmpDir0 + "\\Configuration_e-Signage_setting_default.dat");
+                GetESsettingsData_fromFile(tmpRootDir + "\\Configuration_e-Signage_setting_default.dat");
 
                 ES_setting_path.Text = (string)Resources["str_noSettingFile"];
                 ES_setting_path.Foreground = new SolidColorBrush(Colors.Gray);
