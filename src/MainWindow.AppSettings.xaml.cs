@@ -618,12 +618,12 @@ namespace epSettingApp {
                             msgd2.msgDialog2.Content = this.Resources["str_sendCompleted"];
                             dr = msgd2.ShowDialog();
                             if (dr == true) {
-                                timer2.Tick -= Timer_Tick_result;
-                                timer2.Tick += new EventHandler(Timer_Tick_result);
-                                timer2.Interval = new TimeSpan(0, 0, 2);
-                                timer2.Tag = "command";
+                                resultTimer.Tick -= Timer_Tick_result;
+                                resultTimer.Tick += new EventHandler(Timer_Tick_result);
+                                resultTimer.Interval = new TimeSpan(0, 0, 2);
+                                resultTimer.Tag = "command";
                                 timercount = 0;
-                                timer2.Start();
+                                resultTimer.Start();
                             }
                             return true;
                         }
@@ -695,12 +695,12 @@ namespace epSettingApp {
                             msgd2.msgDialog2.Content = this.Resources["str_sendCompleted"];
                             dr = msgd2.ShowDialog();
                             if (dr == true) {
-                                timer2.Tick -= Timer_Tick_result;
-                                timer2.Tick += new EventHandler(Timer_Tick_result);
-                                timer2.Interval = new TimeSpan(0, 0, 2);
-                                timer2.Tag = "image";
+                                resultTimer.Tick -= Timer_Tick_result;
+                                resultTimer.Tick += new EventHandler(Timer_Tick_result);
+                                resultTimer.Interval = new TimeSpan(0, 0, 2);
+                                resultTimer.Tag = "image";
                                 timercount = 0;
-                                timer2.Start();
+                                resultTimer.Start();
                             }
                         }
                     }

@@ -622,23 +622,23 @@ namespace epSettingApp
 
                                                     // Removing before adding keeps exactly one handler
                                                     // attached however often this button is used.
-                                                    timer3.Tick -= new EventHandler(Timer_Tick_result3);
-                                                    timer3.Tick += new EventHandler(Timer_Tick_result3);
-                                                    timer3.Interval = new TimeSpan(0, 0, 2);
-                                                    timer3.Tag = "password";
-                                                    // timercount is shared by timer2 and timer3, and
+                                                    passwordTimer.Tick -= new EventHandler(Timer_Tick_password);
+                                                    passwordTimer.Tick += new EventHandler(Timer_Tick_password);
+                                                    passwordTimer.Interval = new TimeSpan(0, 0, 2);
+                                                    passwordTimer.Tag = "password";
+                                                    // timercount is shared by resultTimer and passwordTimer, and
                                                     // both reset it.
                                                     timercount = 0;
-                                                    timer3.Start();
+                                                    passwordTimer.Start();
 
                                                 }
 
-                                                timer2.Tick -= new EventHandler(Timer_Tick_result);
-                                                timer2.Tick += new EventHandler(Timer_Tick_result);
-                                                timer2.Interval = new TimeSpan(0, 0, 2);
-                                                timer2.Tag = "ep";
+                                                resultTimer.Tick -= new EventHandler(Timer_Tick_result);
+                                                resultTimer.Tick += new EventHandler(Timer_Tick_result);
+                                                resultTimer.Interval = new TimeSpan(0, 0, 2);
+                                                resultTimer.Tag = "ep";
                                                 timercount = 0;
-                                                timer2.Start();
+                                                resultTimer.Start();
 
                                                 new MsgDialog2() { Owner = this, msgDialog2 = { Content = this.Resources["str_EPsettingSaved"] } }.ShowDialog();
                                             }
@@ -655,12 +655,12 @@ namespace epSettingApp
                                         if (EP_setting_upload(@"ConfigurationService\Operation", @"Configuration_system_setting.zip"))
                                         {
 
-                                            timer2.Tick -= new EventHandler(Timer_Tick_result);
-                                            timer2.Tick += new EventHandler(Timer_Tick_result);
-                                            timer2.Interval = new TimeSpan(0, 0, 2);
-                                            timer2.Tag = "ep";
+                                            resultTimer.Tick -= new EventHandler(Timer_Tick_result);
+                                            resultTimer.Tick += new EventHandler(Timer_Tick_result);
+                                            resultTimer.Interval = new TimeSpan(0, 0, 2);
+                                            resultTimer.Tag = "ep";
                                             timercount = 0;
-                                            timer2.Start();
+                                            resultTimer.Start();
 
                                             new MsgDialog2() { Owner = this, msgDialog2 = { Content = this.Resources["str_EPsettingSaved"] } }.ShowDialog();
                                         }

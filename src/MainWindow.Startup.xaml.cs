@@ -51,9 +51,9 @@ namespace epSettingApp
         string EPsetting_path = "";
         string ESsetting_path = "";
 
-        DispatcherTimer timer = new DispatcherTimer();
-        DispatcherTimer timer2 = new DispatcherTimer();
-        DispatcherTimer timer3 = new DispatcherTimer();
+        DispatcherTimer settingsTimer = new DispatcherTimer();
+        DispatcherTimer resultTimer = new DispatcherTimer();
+        DispatcherTimer passwordTimer = new DispatcherTimer();
         int timercount = 0;
 
         // Tree groups expanded or not, and the admin password state

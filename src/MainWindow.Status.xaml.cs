@@ -299,8 +299,8 @@ namespace epSettingApp
 
         /// <summary>
         /// Writes GET_CURRENT_SETTINGS to Command.dat, zips it (with encryptKey when UseEncrypt is
-        /// 1) and uploads it. It then starts two 2-second polls: timer for the settings files and
-        /// timer2 for Result_Command.txt. flag becomes timer.Tag and chooses which files Timer_Tick
+        /// 1) and uploads it. It then starts two 2-second polls: settingsTimer for the settings files and
+        /// resultTimer for Result_Command.txt. flag becomes settingsTimer.Tag and chooses which files Timer_Tick
         /// loads.
         /// </summary>
         private void EPSettings_get(string flag)
@@ -379,23 +379,23 @@ namespace epSettingApp
                                 // Removing before adding keeps exactly one handler attached when a
                                 // request is sent again. Without it, each send would add another
                                 // handler and the result check would run several times per tick.
-                                timer2.Tick -= Timer_Tick_result;
-                                timer2.Tick += Timer_Tick_result;
-                                timer2.Interval = new TimeSpan(0, 0, 2);
-                                timer2.Tag = "command";
+                                resultTimer.Tick -= Timer_Tick_result;
+                                resultTimer.Tick += Timer_Tick_result;
+                                resultTimer.Interval = new TimeSpan(0, 0, 2);
+                                resultTimer.Tag = "command";
                                 timercount = 0;
-                                timer2.Start();
+                                resultTimer.Start();
 
                                 // Both timers share timercount and both handlers increment it.
                                 // With both running at 2 seconds it passes 10 after about six
                                 // ticks of each, roughly 12 seconds, rather than the 24 seconds
                                 // one timer alone would take.
-                                timer.Tick -= Timer_Tick;
-                                timer.Tick += Timer_Tick;
-                                timer.Interval = new TimeSpan(0, 0, 2);
-                                timer.Tag = flag;
+                                settingsTimer.Tick -= Timer_Tick;
+                                settingsTimer.Tick += Timer_Tick;
+                                settingsTimer.Interval = new TimeSpan(0, 0, 2);
+                                settingsTimer.Tag = flag;
                                 timercount = 0;
-                                timer.Start();
+                                settingsTimer.Start();
                                 // pdlg is shown modeless and later hidden through Visibility,
                                 // never closed. WPF does not allow Show on a closed window, so
                                 // hiding keeps it reusable for the next request.
@@ -424,7 +424,7 @@ namespace epSettingApp
 
         /// <summary>
         /// Polls every 2 seconds for Settings_info.zip. A GetStatus_SettingsFile result of 1 loads
-        /// the files named by timer.Tag. A result of 2, or more than 10 counted ticks, ends with a
+        /// the files named by settingsTimer.Tag. A result of 2, or more than 10 counted ticks, ends with a
         /// failure message. Any other result waits for the next tick.
         /// </summary>
         private void Timer_Tick(object sender, EventArgs e)
@@ -435,17 +435,17 @@ namespace epSettingApp
                 int getret = GetStatus_SettingsFile(tmpOperationDir + "Settings_info.zip");
                 if (getret == 1)
                 {
-                    // The timer is stopped before anything that may throw. An exception further
+                    // The settingsTimer is stopped before anything that may throw. An exception further
                     // down is swallowed by the catch below, so it ends polling instead of
                     // repeating the load on every tick.
-                    timer.Stop();
+                    settingsTimer.Stop();
                     // Tag "status" runs both this block and the e-Signage block below; "ep" and
                     // "es" each run only one.
-                    if (timer.Tag.ToString() == "ep" || timer.Tag.ToString() == "status")
+                    if (settingsTimer.Tag.ToString() == "ep" || settingsTimer.Tag.ToString() == "status")
                     {
                         if (GetStatus_SettingsData_fromFile(tmpOperationDir + "system_setting_info.dat"))
                         {
-                            timer.Stop();
+                            settingsTimer.Stop();
                             pdlg.Visibility = Visibility.Collapsed;
                             MsgDialog2 msgbox = new MsgDialog2();
                             msgbox.Owner = this;
@@ -454,7 +454,7 @@ namespace epSettingApp
                         }
                         else
                         {
-                            timer.Stop();
+                            settingsTimer.Stop();
                             int useEncrypt = int.Parse(GetValueString("SETTINGS", "UseEncrypt", inifile));
                             pdlg.Visibility = Visibility.Collapsed;
                             MsgDialog2 msgbox = new MsgDialog2();
@@ -472,12 +472,12 @@ namespace epSettingApp
                     
                     // Here the progress dialog is hidden before loading. The failure message does
                     // not depend on encryption.
-                    if (timer.Tag.ToString() == "es" || timer.Tag.ToString() == "status")
+                    if (settingsTimer.Tag.ToString() == "es" || settingsTimer.Tag.ToString() == "status")
                     {
                         pdlg.Visibility = Visibility.Collapsed;
                         if (GetESsettingsData_fromFile(tmpOperationDir + "e-Signage_setting_info.dat"))
                         {
-                            timer.Stop();
+                            settingsTimer.Stop();
                             MsgDialog2 msgbox = new MsgDialog2();
                             msgbox.Owner = this;
                             msgbox.msgDialog2.Content = Resources["str_ESstatusCompleted"];
@@ -485,7 +485,7 @@ namespace epSettingApp
                         }
                         else
                         {
-                            timer.Stop();
+                            settingsTimer.Stop();
                             MsgDialog2 msgbox = new MsgDialog2();
                             msgbox.Owner = this;
                             msgbox.msgDialog2.Content = Resources["str_ESstatusFailed"];
@@ -495,7 +495,7 @@ namespace epSettingApp
                 }
                 else if (getret == 2 || timercount > 10)
                 {
-                    timer.Stop();
+                    settingsTimer.Stop();
                     int useEncrypt = int.Parse(GetValueString("SETTINGS", "UseEncrypt", inifile));
                     pdlg.Visibility = Visibility.Collapsed;
                     MsgDialog2 msgbox = new MsgDialog2();
@@ -510,7 +510,7 @@ namespace epSettingApp
                     msgbox.ShowDialog();
                 }
 
-                // The count also advances on the tick that stopped the timer. It is reset only
+                // The count also advances on the tick that stopped the settingsTimer. It is reset only
                 // when a new request starts.
                 timercount++;
 
@@ -526,7 +526,7 @@ namespace epSettingApp
                 String type = "";
                 try
                 {
-                    type = timer2.Tag.ToString();
+                    type = resultTimer.Tag.ToString();
                 }
                 catch { }
 
@@ -536,10 +536,10 @@ namespace epSettingApp
                     {
                         if (EP_setting_download("ConfigurationService\\Operation", "Result_Configuration_system_setting.txt"))
                         {
-                            // timer2 stops as soon as the file downloads, so each result is read
+                            // resultTimer stops as soon as the file downloads, so each result is read
                             // only once. A line matching none of the codes ends polling without a
                             // message.
-                            timer2.Stop();
+                            resultTimer.Stop();
                             StreamReader sr = new StreamReader(tmpOperationDir + "Result_Configuration_system_setting.txt", Encoding.GetEncoding("UTF-8"));
                             string line = sr.ReadLine();
                             sr.Close();
@@ -551,9 +551,9 @@ namespace epSettingApp
                             if (line.Contains("-1"))
                             {
                                 // A failure code also stops the settings poll and hides the
-                                // progress dialog. On success timer keeps running, so Timer_Tick
+                                // progress dialog. On success settingsTimer keeps running, so Timer_Tick
                                 // can still load the settings.
-                                timer.Stop();
+                                settingsTimer.Stop();
                                 pdlg.Visibility = Visibility.Collapsed;
                                 MsgDialog2 msgbox = new MsgDialog2();
                                 msgbox.Owner = this;
@@ -563,7 +563,7 @@ namespace epSettingApp
                             }
                             else if (line.Contains("-2"))
                             {
-                                timer.Stop();
+                                settingsTimer.Stop();
                                 pdlg.Visibility = Visibility.Collapsed;
                                 MsgDialog2 msgbox = new MsgDialog2();
                                 msgbox.Owner = this;
@@ -574,7 +574,7 @@ namespace epSettingApp
                             }
                             else if (line.Contains("-3"))
                             {
-                                timer.Stop();
+                                settingsTimer.Stop();
                                 pdlg.Visibility = Visibility.Collapsed;
                                 MsgDialog2 msgbox = new MsgDialog2();
                                 msgbox.Owner = this;
@@ -596,7 +596,7 @@ namespace epSettingApp
                     {
                         if (EP_setting_download("ConfigurationService\\Operation", "Result_Configuration_e-Signage_setting.txt"))
                         {
-                            timer2.Stop();
+                            resultTimer.Stop();
                             StreamReader sr = new StreamReader(tmpOperationDir + "Result_Configuration_e-Signage_setting.txt", Encoding.GetEncoding("UTF-8"));
                             string line = sr.ReadLine();
                             sr.Close();
@@ -604,7 +604,7 @@ namespace epSettingApp
                             if (line.Contains("-1"))
                             {
                                 
-                                timer.Stop();
+                                settingsTimer.Stop();
                                 pdlg.Visibility = Visibility.Collapsed;
                                 MsgDialog2 msgbox = new MsgDialog2();
                                 msgbox.Owner = this;
@@ -614,7 +614,7 @@ namespace epSettingApp
                             }
                             else if (line.Contains("-2"))
                             {
-                                timer.Stop();
+                                settingsTimer.Stop();
                                 pdlg.Visibility = Visibility.Collapsed;
                                 MsgDialog2 msgbox = new MsgDialog2();
                                 msgbox.Owner = this;
@@ -625,7 +625,7 @@ namespace epSettingApp
                             }
                             else if (line.Contains("-3"))
                             {
-                                timer.Stop();
+                                settingsTimer.Stop();
                                 pdlg.Visibility = Visibility.Collapsed;
                                 MsgDialog2 msgbox = new MsgDialog2();
                                 msgbox.Owner = this;
@@ -649,14 +649,14 @@ namespace epSettingApp
                         {
                             if (EP_setting_download("ConfigurationService\\Operation", "Result_Command.txt"))
                             {
-                                timer2.Stop();
+                                resultTimer.Stop();
                                 StreamReader sr = new StreamReader(tmpOperationDir + "Result_Command.txt", Encoding.GetEncoding("UTF-8"));
                                 string line = sr.ReadLine();
                                 sr.Close();
 
                                 if (line.Contains("-1"))
                                 {
-                                    timer.Stop();
+                                    settingsTimer.Stop();
                                     pdlg.Visibility = Visibility.Collapsed;
                                     MsgDialog2 msgbox = new MsgDialog2();
                                     msgbox.Owner = this;
@@ -667,7 +667,7 @@ namespace epSettingApp
                                 }
                                 else if (line.Contains("-2"))
                                 {
-                                    timer.Stop();
+                                    settingsTimer.Stop();
                                     pdlg.Visibility = Visibility.Collapsed;
                                     MsgDialog2 msgbox = new MsgDialog2();
                                     msgbox.Owner = this;
@@ -678,7 +678,7 @@ namespace epSettingApp
                                 }
                                 else if (line.Contains("-3"))
                                 {
-                                    timer.Stop();
+                                    settingsTimer.Stop();
                                     pdlg.Visibility = Visibility.Collapsed;
                                     MsgDialog2 msgbox = new MsgDialog2();
                                     msgbox.Owner = this;
@@ -699,7 +699,7 @@ namespace epSettingApp
                         {
                             // Only the command branch logs a read failure, such as an empty result
                             // file making ReadLine return null.
-                            timer2.Stop();
+                            resultTimer.Stop();
                             Log("Fail (0) - Error - Command");
                         }
                     }
@@ -710,7 +710,7 @@ namespace epSettingApp
                     {
                         if (EP_setting_download("ConfigurationService\\Operation", "Result_image_test.txt"))
                         {
-                            timer2.Stop();
+                            resultTimer.Stop();
                             StreamReader sr = new StreamReader(tmpOperationDir + "Result_image_test.txt", Encoding.GetEncoding("UTF-8"));
                             string line = sr.ReadLine();
                             sr.Close();
@@ -722,7 +722,7 @@ namespace epSettingApp
                                 Log("Success - image test");
                             }
                             else {
-                                timer.Stop();
+                                settingsTimer.Stop();
                                 pdlg.Visibility = Visibility.Collapsed;
                                 MsgDialog2 msgbox = new MsgDialog2();
                                 msgbox.Owner = this;
@@ -734,10 +734,10 @@ namespace epSettingApp
                     }
                 }
                 catch { }
-                // The timeout stops only timer2; timer runs on until its own limit.
+                // The timeout stops only resultTimer; settingsTimer runs on until its own limit.
                 if (timercount > 10)
                 {
-                    timer2.Stop();
+                    resultTimer.Stop();
                     MsgDialog2 msgbox = new MsgDialog2();
                     msgbox.Owner = this;
                     msgbox.msgDialog2.Content = "Cannot read Command Result (Timeout)";
@@ -750,17 +750,17 @@ namespace epSettingApp
         }
 
         /// <summary>
-        /// Same polling pattern as Timer_Tick_result, but for timer3, reading Result_Password.txt
+        /// Same polling pattern as Timer_Tick_result, but for passwordTimer, reading Result_Password.txt
         /// when Tag is "password". It shares timercount with the other handlers.
         /// </summary>
-        private void Timer_Tick_result3(object sender, EventArgs e)
+        private void Timer_Tick_password(object sender, EventArgs e)
         {
             try
             {
                 String type = "";
                 try
                 {
-                    type = timer3.Tag.ToString();
+                    type = passwordTimer.Tag.ToString();
                 }
                 catch { }
 
@@ -770,13 +770,13 @@ namespace epSettingApp
                     {
                         if (EP_setting_download("ConfigurationService\\Operation", "Result_Password.txt"))
                         {
-                            timer3.Stop();
+                            passwordTimer.Stop();
                             StreamReader sr = new StreamReader(tmpOperationDir + "Result_Password.txt", Encoding.GetEncoding("UTF-8"));
                             string line = sr.ReadLine();
                             sr.Close();
                             if (line.Contains("-1"))
                             {
-                                timer.Stop();
+                                settingsTimer.Stop();
                                 pdlg.Visibility = Visibility.Collapsed;
                                 MsgDialog2 msgbox = new MsgDialog2();
                                 msgbox.Owner = this;
@@ -786,7 +786,7 @@ namespace epSettingApp
                             }
                             else if (line.Contains("-2"))
                             {
-                                timer.Stop();
+                                settingsTimer.Stop();
                                 pdlg.Visibility = Visibility.Collapsed;
                                 MsgDialog2 msgbox = new MsgDialog2();
                                 msgbox.Owner = this;
@@ -796,7 +796,7 @@ namespace epSettingApp
                             }
                             else if (line.Contains("-3"))
                             {
-                                timer.Stop();
+                                settingsTimer.Stop();
                                 pdlg.Visibility = Visibility.Collapsed;
                                 MsgDialog2 msgbox = new MsgDialog2();
                                 msgbox.Owner = this;
@@ -817,7 +817,7 @@ namespace epSettingApp
                 catch { }
                 if (timercount > 10)
                 {
-                    timer3.Stop();
+                    passwordTimer.Stop();
                     MsgDialog2 msgbox = new MsgDialog2();
                     msgbox.Owner = this;
                     msgbox.msgDialog2.Content = "Cannot read Command Result (Timeout)";

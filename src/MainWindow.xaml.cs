@@ -289,21 +289,21 @@ namespace epSettingApp
                                                 {
                                                     File.Delete(tmpOperationDir + "Password.dat");
                                                 }
-                                                timer3.Tick -= Timer_Tick_result3;
-                                                timer3.Tick += Timer_Tick_result3;
-                                                timer3.Interval = new TimeSpan(0, 0, 2);
-                                                timer3.Tag = "password";
+                                                passwordTimer.Tick -= Timer_Tick_password;
+                                                passwordTimer.Tick += Timer_Tick_password;
+                                                passwordTimer.Interval = new TimeSpan(0, 0, 2);
+                                                passwordTimer.Tag = "password";
                                                 timercount = 0;
-                                                timer3.Start();
+                                                passwordTimer.Start();
 
                                             }
 
-                                            timer2.Tick -= Timer_Tick_result;
-                                            timer2.Tick += Timer_Tick_result;
-                                            timer2.Interval = new TimeSpan(0, 0, 2);
-                                            timer2.Tag = "es";
+                                            resultTimer.Tick -= Timer_Tick_result;
+                                            resultTimer.Tick += Timer_Tick_result;
+                                            resultTimer.Interval = new TimeSpan(0, 0, 2);
+                                            resultTimer.Tag = "es";
                                             timercount = 0;
-                                            timer2.Start();
+                                            resultTimer.Start();
 
                                             var savedDlg = new MsgDialog2();
                                             savedDlg.Owner = this;
@@ -323,12 +323,12 @@ namespace epSettingApp
                                         {
                                             return;
                                         }
-                                        timer2.Tick -= Timer_Tick_result;
-                                        timer2.Tick += Timer_Tick_result;
-                                        timer2.Interval = new TimeSpan(0, 0, 2);
-                                        timer2.Tag = "es";
+                                        resultTimer.Tick -= Timer_Tick_result;
+                                        resultTimer.Tick += Timer_Tick_result;
+                                        resultTimer.Interval = new TimeSpan(0, 0, 2);
+                                        resultTimer.Tag = "es";
                                         timercount = 0;
-                                        timer2.Start();
+                                        resultTimer.Start();
 
                                         var savedDlg = new MsgDialog2();
                                         savedDlg.Owner = this;
