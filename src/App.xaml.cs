@@ -20,7 +20,7 @@ namespace epSettingApp
         {
             bool createNew;
 
-            string sts = "0";
+            string language = "0";
             // Relative to the current working directory, whereas the tmp folder is looked up
             // beside the executable.
             string inifilePath = ".\\EPsetting.ini";
@@ -33,11 +33,11 @@ namespace epSettingApp
             {
                 if (!createNew)
                 {
-                    sts = GetValueString("SETTINGS", "Language", inifilePath);
+                    language = GetValueString("SETTINGS", "Language", inifilePath);
                     MsgDialog2 msgDialog = new MsgDialog2();
                     // Language values 1 to 5 pick the message. Anything else, including an empty
                     // or missing value, falls back to English.
-                    switch (sts)
+                    switch (language)
                     {
                         case @"1":      //English
                             msgDialog.msgDialog2.Content = "Settings tool is already launched.";

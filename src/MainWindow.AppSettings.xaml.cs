@@ -389,12 +389,12 @@ namespace epSettingApp {
         private const int KeyLength = 16;
 
         private static byte[] GenerateByteKey(string password) {
-            byte[] keys = Encoding.UTF8.GetBytes(password);
-            byte[] keys2 = new byte[KeyLength];
+            byte[] passwordBytes = Encoding.UTF8.GetBytes(password);
+            byte[] key = new byte[KeyLength];
             for (int i = 0; i < KeyLength; i++) {
-                keys2[i] = (i < keys.Length) ? keys[i] : (byte)0;
+                key[i] = (i < passwordBytes.Length) ? passwordBytes[i] : (byte)0;
             }
-            return keys2;
+            return key;
         }
 
         public static void Encrypt(Stream ifs, Stream ofs, string password) {

@@ -473,15 +473,15 @@ namespace epSettingApp
                 ep_set.Date = datetext;
 
                 var ci2 = new CultureInfo("en-GB");
-                var date2 = EPsetting_Time.SelectedDateTime.Value;
+                var time = EPsetting_Time.SelectedDateTime.Value;
                 // "t" in en-GB gives a 24-hour "HH:mm". Only a leading zero is dropped, so 09:05
                 // becomes 9:05, 00:15 becomes 0:15, and 14:30 is unchanged.
-                var datetext2 = date2.ToString("t", ci2);
-                if (datetext2.IndexOf("0") == 0)
+                var timetext = time.ToString("t", ci2);
+                if (timetext.IndexOf("0") == 0)
                 {
-                    datetext2 = datetext2.Remove(0, 1);
+                    timetext = timetext.Remove(0, 1);
                 }
-                ep_set.Time = datetext2;
+                ep_set.Time = timetext;
 
                 try
                 {

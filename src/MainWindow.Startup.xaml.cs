@@ -115,12 +115,10 @@ namespace epSettingApp
                     EP_SSsetting_path.Text = "";
 
                     // 00 - 24
-                    var arr1 = Enumerable.Range(0, 25);
-                    EP_SSsetting_intervalh.ItemsSource = arr1;
+                    EP_SSsetting_intervalh.ItemsSource = Enumerable.Range(0, 25);
 
                     // 00 - 59
-                    var arr2 = Enumerable.Range(0, 60);
-                    EP_SSsetting_interval.ItemsSource = arr2;
+                    EP_SSsetting_interval.ItemsSource = Enumerable.Range(0, 60);
 
                     AppVersion.Content = "Ver. " + FileVersionInfo.GetVersionInfo(asmb.Location).FileVersion;
 

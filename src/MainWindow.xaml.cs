@@ -211,8 +211,8 @@ namespace epSettingApp
 
                 ep_ESset.settingterminal_9[0].setterminal_monitor_reboot = Convert.ToInt32(!ESsetting_reboot.IsOn).ToString();
 
-                System.Globalization.CultureInfo ri = new System.Globalization.CultureInfo("en-GB");
-                string rbTime = ESsetting_rebootTime.SelectedDateTime.Value.ToString("t", ri);
+                System.Globalization.CultureInfo ci = new System.Globalization.CultureInfo("en-GB");
+                string rbTime = ESsetting_rebootTime.SelectedDateTime.Value.ToString("t", ci);
                 ep_ESset.settingterminal_9[0].setterminal_monitor_reboot_time = rbTime;
 
                 ep_ESset.panelinfo_9[0].usb_dialog_display = ESsetting_USB_dialogTime.Text;
