@@ -11,7 +11,7 @@ using epSettingApp;
 namespace epSettingApp
 {
     /// <summary>
-    /// Window1.xaml の相互作用ロジック
+    /// MainWindow.xaml のコントロールとイベントの接続 (ConnectControls)
     /// </summary>
     public partial class MainWindow : MetroWindow
     {
